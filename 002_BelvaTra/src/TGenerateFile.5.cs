@@ -11,21 +11,8 @@ using System.Windows.Forms;
 
 namespace BelvaTra
 {
-    /// <summary>
-    /// Auto layout leaves field order to the runtime, so this class must not be passed to native
-    /// code that expects a fixed layout.
-    /// </summary>
-    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
-    public class TGenerateFile : I_GenerateFile
+    public partial class TGenerateFile : I_GenerateFile
     {
-        // Felder
-        private FirebirdSql.Data.FirebirdClient.FbConnection fbconnection;
-        private FirebirdSql.Data.FirebirdClient.FbDataAdapter dataadapter;
-        private string mCon;
-        private int mSprache;
-        private I_Uebersetzer uebersetzer;
-        private List<TUebersetzer> uebersetzerliste;
-
         // Funktionen
 
         public DataTable fuelle_Baum_Select(string sortierkriterium)

@@ -198,9 +198,9 @@ namespace BelvaTra
                     // One pass per table definition, in list order. The index i feeds the header
                     // colour, and the column order must match the order of the
                     // fuelleXML_mit_Rowdaten calls for each row.
-                    for (i = 0; i <= tabellen.Count - 1; i++)				        // alle Tabellen der zukuenftigen XML-File durchlaufen
+                    for (i = 0; i <= listeTabellen.Count - 1; i++)				        // alle Tabellen der zukuenftigen XML-File durchlaufen
                     {
-                        TTabellen T = (TTabellen)tabellen[i];
+                        TTabellen T = (TTabellen)listeTabellen[i];
                         switch (T.name)
                         {
                             //----------------
@@ -306,14 +306,14 @@ namespace BelvaTra
                         // hole die Daten jeder Tabelle der beiden XSD Tabellen --- "ST_0000" und "ST_1000" 
                         //========================================
                        k = 0;
-                        for (k = 0; k <= tabellen.Count - 1; k++)
+                        for (k = 0; k <= listeTabellen.Count - 1; k++)
                         {
                             // Only the first table definition named "ST_0000" is loaded; the break
                             // stops the search.
-                            if ((((TTabellen)(tabellen[k])).name) == "ST_0000")
+                            if ((((TTabellen)(listeTabellen[k])).name) == "ST_0000")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[k]);
-                                TTabellen T = (TTabellen)tabellen[k];
+                                sql = generiereSQL((TTabellen)listeTabellen[k]);
+                                TTabellen T = (TTabellen)listeTabellen[k];
                                 id_feld = T.idfeld_name;
 
                                 fbconnection = new FbConnection(mCon);
@@ -325,21 +325,21 @@ namespace BelvaTra
                                 dataadapter.SelectCommand.CommandText = sql + " where " + id_feld + "=?";
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                p = dataadapter.Fill(ds, ((TTabellen)tabellen[k]).name);
+                                p = dataadapter.Fill(ds, ((TTabellen)listeTabellen[k]).name);
                                 break;
                             }
 
                         }
                         k = 0;
-                        for (k = 0; k <= tabellen.Count - 1; k++)
+                        for (k = 0; k <= listeTabellen.Count - 1; k++)
                         {
                             // The definition name holds two table names joined by a comma and is
                             // also used as the DataSet table name, so the row fillers must look it
                             // up under that exact string.
-                            if ((((TTabellen)(tabellen[k])).name) == "ST_1000,BAS_1100")
+                            if ((((TTabellen)(listeTabellen[k])).name) == "ST_1000,BAS_1100")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[k]);
-                                TTabellen T = (TTabellen)tabellen[k];
+                                sql = generiereSQL((TTabellen)listeTabellen[k]);
+                                TTabellen T = (TTabellen)listeTabellen[k];
                                 id_feld = T.idfeld_name;
 
                                 fbconnection = new FbConnection(mCon);
@@ -358,19 +358,19 @@ namespace BelvaTra
                                 }
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                p = dataadapter.Fill(ds, ((TTabellen)tabellen[k]).name);
+                                p = dataadapter.Fill(ds, ((TTabellen)listeTabellen[k]).name);
                                 break;
                             }
 
                         }
                         k = 0;
                         //-------------------
-                        for (k = 0; k <= tabellen.Count - 1; k++)
+                        for (k = 0; k <= listeTabellen.Count - 1; k++)
                         {
-                            if ((((TTabellen)(tabellen[k])).name) == "ST_8000")
+                            if ((((TTabellen)(listeTabellen[k])).name) == "ST_8000")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[k]);
-                                TTabellen T = (TTabellen)tabellen[k];
+                                sql = generiereSQL((TTabellen)listeTabellen[k]);
+                                TTabellen T = (TTabellen)listeTabellen[k];
                                 id_feld = T.idfeld_name;
 
                                 fbconnection = new FbConnection(mCon);
@@ -382,7 +382,7 @@ namespace BelvaTra
                                 dataadapter.SelectCommand.CommandText = sql + " where " + id_feld + "=? order by ST_8008_WID";
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                dataadapter.Fill(ds, ((TTabellen)tabellen[k]).name);
+                                dataadapter.Fill(ds, ((TTabellen)listeTabellen[k]).name);
                                 // Zeilen8 stays set if this series has no "ST_8000" definition, so
                                 // a later series can reuse the previous series' rows.
                                 Zeilen8 = ds.Tables["ST_8000"].Rows;
@@ -417,7 +417,7 @@ namespace BelvaTra
                                         //-------------------
                                         // hole die Daten aus der "ST_5000" tabelle
                                         //------------------------------
-                                        TTabellen T = get_TTabelle(tabellen, "ST_5000");
+                                        TTabellen T = get_TTabelle(listeTabellen, "ST_5000");
                                         // get_TTabelle is expected to return an object whose name
                                         // is null when the table is not configured. Each block
                                         // below is skipped on that signal.
@@ -439,7 +439,7 @@ namespace BelvaTra
                                         //-----------------------
                                         // hole die Daten aus der "ST_2000" tabelle
                                         //------------------------------
-                                        T = get_TTabelle(tabellen, "ST_2000");
+                                        T = get_TTabelle(listeTabellen, "ST_2000");
                                         if (T.name != null)
                                         {
                                             fbconnection = new FbConnection(mCon);
@@ -475,7 +475,7 @@ namespace BelvaTra
                                         //-----------------------
                                         // hole die Daten aus der "ST_4000" tabelle
                                         //------------------------------
-                                        T = get_TTabelle(tabellen, "ST_4000");
+                                        T = get_TTabelle(listeTabellen, "ST_4000");
                                         if (T.name != null)
                                         {
                                             fbconnection = new FbConnection(mCon);
@@ -530,7 +530,7 @@ namespace BelvaTra
                                         //-----------------------
                                         // hole die Daten aus der "ST_4100" tabelle
                                         //------------------------------
-                                        T = get_TTabelle(tabellen, "ST_4100");
+                                        T = get_TTabelle(listeTabellen, "ST_4100");
                                         if (T.name != null)
                                         {
                                             fbconnection = new FbConnection(mCon);
@@ -565,7 +565,7 @@ namespace BelvaTra
                                         //-----------------------
                                         // hole die Daten aus der "ST_7000" tabelle
                                         //------------------------------
-                                        T = get_TTabelle(tabellen, "ST_7000");
+                                        T = get_TTabelle(listeTabellen, "ST_7000");
                                         if (T.name != null)
                                         {
                                             fbconnection = new FbConnection(mCon);
@@ -617,7 +617,7 @@ namespace BelvaTra
                                             //-----------------------
                                             // hole die Daten aus der "ST_5300" tabelle
                                             //------------------------------
-                                            T = get_TTabelle(tabellen, "ST_5300");
+                                            T = get_TTabelle(listeTabellen, "ST_5300");
                                             // Without a "ST_7000" definition, the "ST_5300" rows
                                             // themselves are loaded under the table's own name
                                             // with the suffix.
@@ -641,7 +641,7 @@ namespace BelvaTra
                                         //-----------------------
                                         // hole die Daten aus der "ST_3000" tabelle --> der Prisma ist rechts links vorhanden , für weitere Schleife die "ST_9000" hole
                                         //------------------------------
-                                        T = get_TTabelle(tabellen, "ST_3000");
+                                        T = get_TTabelle(listeTabellen, "ST_3000");
                                         if (T.name != null)
                                         {
                                             fbconnection = new FbConnection(mCon);
@@ -664,7 +664,7 @@ namespace BelvaTra
                                                 for (w = 0; w <= Zeilen4.Count - 1; w++)
                                                 {
                                                     //-------------------
-                                                    T = get_TTabelle(tabellen, "ST_3000");
+                                                    T = get_TTabelle(listeTabellen, "ST_3000");
                                                     sql = generiereSQL(T);
                                                     id_feld = T.idfeld_name;
 
@@ -684,7 +684,7 @@ namespace BelvaTra
                                                     {
                                                         //-------------------
                                                         // hole die Daten aus der "ST_9000" tabelle
-                                                        T = get_TTabelle(tabellen, "ST_9000");
+                                                        T = get_TTabelle(listeTabellen, "ST_9000");
                                                         if (T.name != null)
                                                         {
                                                             sql = generiereSQL(T);
@@ -907,9 +907,9 @@ namespace BelvaTra
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
                     i = 0;
-                    for (i = 0; i <= tabellen.Count - 1; i++)				        // alle Tabellen der zukuenftigen XML-File durchlaufen
+                    for (i = 0; i <= listeTabellen.Count - 1; i++)				        // alle Tabellen der zukuenftigen XML-File durchlaufen
                     {
-                        TTabellen T = (TTabellen)tabellen[i];
+                        TTabellen T = (TTabellen)listeTabellen[i];
                         switch (T.name)
                         {
                             //----------------
@@ -996,12 +996,12 @@ namespace BelvaTra
                         // hole die Daten jeder Tabelle der beiden XSD Tabellen --- "ST_0000" und "ST_1000" 
                         //========================================
                         i = 0;
-                        for (i = 0; i <= tabellen.Count - 1; i++)
+                        for (i = 0; i <= listeTabellen.Count - 1; i++)
                         {
-                            if ((((TTabellen)(tabellen[i])).name) == "ST_0000")
+                            if ((((TTabellen)(listeTabellen[i])).name) == "ST_0000")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[i]);
-                                TTabellen T = (TTabellen)tabellen[i];
+                                sql = generiereSQL((TTabellen)listeTabellen[i]);
+                                TTabellen T = (TTabellen)listeTabellen[i];
                                 id_feld = T.idfeld_name;
 
                                 fbconnection = new FbConnection(mCon);
@@ -1011,18 +1011,18 @@ namespace BelvaTra
                                 dataadapter.SelectCommand.CommandText = sql + " where " + id_feld + "=?";
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                p = dataadapter.Fill(ds, ((TTabellen)tabellen[i]).name);
+                                p = dataadapter.Fill(ds, ((TTabellen)listeTabellen[i]).name);
                                 break;
                             }
 
                         }
                         i = 0;
-                        for (i = 0; i <= tabellen.Count - 1; i++)
+                        for (i = 0; i <= listeTabellen.Count - 1; i++)
                         {
-                            if ((((TTabellen)(tabellen[i])).name) == "ST_1000,BAS_1100")
+                            if ((((TTabellen)(listeTabellen[i])).name) == "ST_1000,BAS_1100")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[i]);
-                                TTabellen T = (TTabellen)tabellen[i];
+                                sql = generiereSQL((TTabellen)listeTabellen[i]);
+                                TTabellen T = (TTabellen)listeTabellen[i];
                                 id_feld = T.idfeld_name;
                                 fbconnection = new FbConnection(mCon);
                                 dataadapter = new FbDataAdapter();
@@ -1038,18 +1038,18 @@ namespace BelvaTra
                                 }
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                p = dataadapter.Fill(ds, ((TTabellen)tabellen[i]).name);
+                                p = dataadapter.Fill(ds, ((TTabellen)listeTabellen[i]).name);
                                 break;
                             }
 
                         }
                         i = 0;
-                        for (i = 0; i <= tabellen.Count - 1; i++)
+                        for (i = 0; i <= listeTabellen.Count - 1; i++)
                         {
-                            if ((((TTabellen)(tabellen[i])).name) == "ST_5000")
+                            if ((((TTabellen)(listeTabellen[i])).name) == "ST_5000")
                             {
-                                sql = generiereSQL((TTabellen)tabellen[i]);
-                                TTabellen T = (TTabellen)tabellen[i];
+                                sql = generiereSQL((TTabellen)listeTabellen[i]);
+                                TTabellen T = (TTabellen)listeTabellen[i];
                                 id_feld = T.idfeld_name;
 
                                 fbconnection = new FbConnection(mCon);
@@ -1059,7 +1059,7 @@ namespace BelvaTra
                                 dataadapter.SelectCommand.CommandText = sql + " where " + id_feld + "=? order by ST_5005_AID";
                                 dataadapter.SelectCommand.Parameters.Clear();
                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                dataadapter.Fill(ds, ((TTabellen)tabellen[i]).name);
+                                dataadapter.Fill(ds, ((TTabellen)listeTabellen[i]).name);
                                 // Activities in AID order drive the outer loop. Row k is passed to
                                 // the "ST_5000" filler.
                                 Zeilen8 = ds.Tables["ST_5000"].Rows;
@@ -1074,9 +1074,9 @@ namespace BelvaTra
                         {
                             // Each block scans the definitions and stops at the first match. A
                             // table with no definition is neither loaded nor written as data.
-                            for (j = 0; j <= tabellen.Count - 1; j++)
+                            for (j = 0; j <= listeTabellen.Count - 1; j++)
                             {
-                                if ((((TTabellen)(tabellen[j])).name) == "ST_5100")
+                                if ((((TTabellen)(listeTabellen[j])).name) == "ST_5100")
                                 {
                                     fbconnection = new FbConnection(mCon);
                                     dataadapter = new FbDataAdapter();
@@ -1094,9 +1094,9 @@ namespace BelvaTra
 
                             }
                             j = 0;
-                            for (j = 0; j <= tabellen.Count - 1; j++)
+                            for (j = 0; j <= listeTabellen.Count - 1; j++)
                             {
-                                if ((((TTabellen)(tabellen[j])).name) == "ST_2000")
+                                if ((((TTabellen)(listeTabellen[j])).name) == "ST_2000")
                                 {
                                     fbconnection = new FbConnection(mCon);
                                     dataadapter = new FbDataAdapter();
@@ -1109,8 +1109,8 @@ namespace BelvaTra
                                     p = dataadapter.Fill(ds, "ST_5400" + k);
                                     if (p > 0)
                                     {
-                                        sql = generiereSQL((TTabellen)tabellen[j]);
-                                        TTabellen T = (TTabellen)tabellen[j];
+                                        sql = generiereSQL((TTabellen)listeTabellen[j]);
+                                        TTabellen T = (TTabellen)listeTabellen[j];
                                         id_feld = T.idfeld_name;
 
                                         fbconnection = new FbConnection(mCon);
@@ -1127,9 +1127,9 @@ namespace BelvaTra
                                 }
                             }
                             j = 0;
-                            for (j = 0; j <= tabellen.Count - 1; j++)
+                            for (j = 0; j <= listeTabellen.Count - 1; j++)
                             {
-                                if ((((TTabellen)(tabellen[j])).name) == "ST_4000")
+                                if ((((TTabellen)(listeTabellen[j])).name) == "ST_4000")
                                 {
                                     fbconnection = new FbConnection(mCon);
                                     dataadapter = new FbDataAdapter();
@@ -1144,8 +1144,8 @@ namespace BelvaTra
                                     p = dataadapter.Fill(ds, "ST_5400" + k);
                                     if (p > 0)     // es gehoeren mehrere lokale Kontrollen zu dieser ST_2000-Messworte-Tabelle
                                     {
-                                        sql = generiereSQL((TTabellen)tabellen[j]);
-                                        TTabellen T = (TTabellen)tabellen[j];
+                                        sql = generiereSQL((TTabellen)listeTabellen[j]);
+                                        TTabellen T = (TTabellen)listeTabellen[j];
                                         id_feld = T.idfeld_name;
 
                                         fbconnection = new FbConnection(mCon);
@@ -1175,9 +1175,9 @@ namespace BelvaTra
                                 }
                             }
                             j = 0;
-                            for (j = 0; j <= tabellen.Count - 1; j++)
+                            for (j = 0; j <= listeTabellen.Count - 1; j++)
                             {
-                                if ((((TTabellen)(tabellen[j])).name) == "ST_4100")
+                                if ((((TTabellen)(listeTabellen[j])).name) == "ST_4100")
                                 {
                                     fbconnection = new FbConnection(mCon);
                                     dataadapter = new FbDataAdapter();
@@ -1190,8 +1190,8 @@ namespace BelvaTra
                                     p = dataadapter.Fill(ds, "ST_5400" + k);
                                     if (p > 0)
                                     {
-                                        sql = generiereSQL((TTabellen)tabellen[j]);
-                                        TTabellen T = (TTabellen)tabellen[j];
+                                        sql = generiereSQL((TTabellen)listeTabellen[j]);
+                                        TTabellen T = (TTabellen)listeTabellen[j];
                                         id_feld = T.idfeld_name;
 
                                         fbconnection = new FbConnection(mCon);
@@ -1213,7 +1213,7 @@ namespace BelvaTra
                             //-----------------------
                             // hole die Daten aus der "ST_7000" tabelle
                             //------------------------------
-                            TTabellen z = get_TTabelle(tabellen, "ST_7000");
+                            TTabellen z = get_TTabelle(listeTabellen, "ST_7000");
                                 if (z.name != null)
                                 {
                                     fbconnection = new FbConnection(mCon);
@@ -1260,7 +1260,7 @@ namespace BelvaTra
                                     //-----------------------
                                     // hole die Daten aus der "ST_5300" tabelle
                                     //------------------------------
-                                    z = get_TTabelle(tabellen, "ST_5300");
+                                    z = get_TTabelle(listeTabellen, "ST_5300");
                                     if (z.name != null)
                                     {
                                         sql = generiereSQL(z);
@@ -1282,9 +1282,9 @@ namespace BelvaTra
                             // hole die Daten aus der "ST_3000" tabelle --> der Prisma ist rechts links vorhanden , für weitere Schleife die "ST_9000" hole
                             //------------------------------
                                 j = 0;
-                                for (j = 0; j <= tabellen.Count - 1; j++)
+                                for (j = 0; j <= listeTabellen.Count - 1; j++)
                                 {
-                                    if ((((TTabellen)(tabellen[j])).name) == "ST_3000")
+                                    if ((((TTabellen)(listeTabellen[j])).name) == "ST_3000")
                                     {
                                         fbconnection = new FbConnection(mCon);
                                         dataadapter = new FbDataAdapter();
@@ -1304,8 +1304,8 @@ namespace BelvaTra
                                             for (w = 0; w <= Zeilen4.Count - 1; w++)
                                             {
 
-                                                sql = generiereSQL((TTabellen)tabellen[j]);
-                                                TTabellen T = (TTabellen)tabellen[j];
+                                                sql = generiereSQL((TTabellen)listeTabellen[j]);
+                                                TTabellen T = (TTabellen)listeTabellen[j];
                                                 id_feld = T.idfeld_name;
 
                                                 fbconnection = new FbConnection(mCon);
@@ -1325,7 +1325,7 @@ namespace BelvaTra
                                                     //-------------------
                                                     // hole die Daten aus der "ST_9000" tabelle
                                                     //-------------------
-                                                    TTabellen B = get_TTabelle(tabellen, "ST_9000");
+                                                    TTabellen B = get_TTabelle(listeTabellen, "ST_9000");
                                                     if (B.name != null)
                                                     {
                                                         sql = generiereSQL(B);
@@ -1431,7 +1431,7 @@ namespace BelvaTra
                                             }		// Ende FOR  w = 0 TO Zeilen4.Count - 1
                                         }			// Ende IF ( Zeilen4.Count > 0 )
                                     }
-                                }			// Ende FOR j = 0 TO tabellen.Count
+                                }			// Ende FOR j = 0 TO listeTabellen.Count
                                 // Zeilen4 is null only while no series processed so far has loaded
                                 // any "ST_3100" rows. In that case one row is written per
                                 // activity.

@@ -30,6 +30,8 @@ namespace BelvaTra {
 	internal ArrayList felder;
 	internal string idfeld_name;
 	internal string wherestr;
+	internal const int bearbeitbar = 1;
+	internal const int nurAnzeige = 3;
 	}
 	public struct TXML {
 		internal string shema;

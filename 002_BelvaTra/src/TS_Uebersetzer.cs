@@ -8,14 +8,6 @@ using System.Data;
 
 namespace BelvaTra
 {
-    // Schnittstelle zum I_Uebersetzer 
-    interface I_Uebersetzer
-    {
-        List<TUebersetzer> ermittel_Liste(int sprache, int formular, string con);
-        string getTextformUebersetzer(int ind, List<TUebersetzer> liste);
-        bool caption_setzen_rek(Control ctrl, int formular, List<TUebersetzer> uebersetzerliste, List<TUebersetzer> uebersetzer_button);
-    }
-
     /// <summary>
     /// Each instance holds one N_Feldnamen row and also loads and applies the texts.
     /// </summary>

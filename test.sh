@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds the solution and runs all tests on a Debian machine, installing what is missing.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+command -v xvfb-run >/dev/null || need+=(xvfb xauth)
+if [ ${#need[@]} -gt 0 ]; then
+    apt-get update
+    DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
+fi
+
+export MONO_IOMAP=all
+xvfb-run -a dotnet test BelvaTra.slnx
