@@ -43,6 +43,7 @@ namespace BelvaTra
             this.radPageView1.Controls.Add(this.radPageViewPage3);
             this.radPageView1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.radPageView1.Name = "radPageView1";
+            this.radPageView1.Size = new System.Drawing.Size(980, 680);
             this.radPageView1.SelectedPageChanged += new System.EventHandler(this.radPageView1_SelectedPageChanged);
             //
             // radPageViewPage1: measurement selection
@@ -50,6 +51,7 @@ namespace BelvaTra
             this.radPageViewPage1.Controls.Add(this.dataGridView1);
             this.radPageViewPage1.Controls.Add(this.label1);
             this.radPageViewPage1.Name = "radPageViewPage1";
+            this.radPageViewPage1.Size = new System.Drawing.Size(972, 654);
             this.radPageViewPage1.Text = "Measurement selection";
             this.label1.Dock = System.Windows.Forms.DockStyle.Top;
             this.label1.Name = "label1";
@@ -70,6 +72,7 @@ namespace BelvaTra
             this.radPageViewPage2.Controls.Add(this.B_Open_Selection);
             this.radPageViewPage2.Controls.Add(this.B_Selection_Default);
             this.radPageViewPage2.Name = "radPageViewPage2";
+            this.radPageViewPage2.Size = new System.Drawing.Size(972, 654);
             this.radPageViewPage2.Text = "Results selection";
             this.tree_select.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.tree_select.Location = new System.Drawing.Point(8, 8);
@@ -132,6 +135,7 @@ namespace BelvaTra
             this.radPageViewPage3.Controls.Add(this.B_Open_Excel);
             this.radPageViewPage3.Controls.Add(this.L_Filename);
             this.radPageViewPage3.Name = "radPageViewPage3";
+            this.radPageViewPage3.Size = new System.Drawing.Size(972, 654);
             this.radPageViewPage3.Text = "Results";
             this.richTextBox1.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.richTextBox1.Location = new System.Drawing.Point(8, 8);
