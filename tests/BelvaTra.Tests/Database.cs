@@ -1,0 +1,21 @@
+using FirebirdSql.Data.FirebirdClient;
+
+namespace BelvaTra.Tests
+{
+    /// <summary>The test's own rows in Bralerio.fdb, which the project's script created.</summary>
+    public static class Database
+    {
+        public const string Con = "pooling=false;character set=UTF8;data source=localhost;user id=Bralerio_Admin;password=<db-password>;initial catalog=Bralerio.fdb;servertype=0";
+
+        public static void Execute(string sql, params object[] values)
+        {
+            using (FbConnection connection = new FbConnection(Con))
+            {
+                connection.Open();
+                FbCommand command = new FbCommand(sql, connection);
+                foreach (object value in values) command.Parameters.Add(new FbParameter { Value = value });
+                command.ExecuteNonQuery();
+            }
+        }
+    }
+}
