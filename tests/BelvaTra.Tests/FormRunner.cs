@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using Telerik.WinControls.UI;
 
 namespace BelvaTra.Tests
 {
@@ -37,12 +38,57 @@ namespace BelvaTra.Tests
             start.WorkingDirectory = Path.GetDirectoryName(exe);
             using (Process child = Process.Start(start))
             {
-                string output = child.StandardOutput.ReadToEnd();
-                string error = child.StandardError.ReadToEnd();
-                child.WaitForExit();
-                if (child.ExitCode != 0) throw new Exception("scenario " + scenario + " failed: " + error + output);
-                return output;
+                var output = child.StandardOutput.ReadToEndAsync();
+                var error = child.StandardError.ReadToEndAsync();
+                if (!child.WaitForExit(120000))
+                {
+                    child.Kill();
+                    throw new TimeoutException("scenario " + scenario + " did not end");
+                }
+                if (child.ExitCode != 0) throw new Exception("scenario " + scenario + " failed: " + error.Result + output.Result);
+                return output.Result;
             }
+        }
+
+        /// <summary>
+        /// Answers the dialogs that the next step of the scenario opens, one after the other: a file
+        /// dialog with its file name, a message box (null) by its button.
+        /// </summary>
+        public static void Answer(params string[] fileNames)
+        {
+            int forms = Application.OpenForms.Count, next = 0;
+            Form answered = null;
+            Timer timer = new Timer();
+            timer.Interval = 500;
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+                if (Application.OpenForms.Count <= forms || dialog == answered) return;
+                foreach (Control box in All(dialog))
+                    if (box is ComboBox && ((ComboBox)box).DropDownStyle == ComboBoxStyle.DropDown) box.Text = fileNames[next];
+                answered = dialog;
+                if (++next == fileNames.Length) timer.Stop();
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            timer.Start();
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control below in All(child)) yield return below;
+            }
+        }
+
+        /// <summary>Each node as "text|state|enabled", indented by depth.</summary>
+        public static string Dump(RadTreeNodeCollection nodes, string indent = "\n")
+        {
+            string text = "";
+            foreach (RadTreeNode node in nodes)
+                text += indent + node.Text + "|" + node.CheckState + "|" + node.Enabled + Dump(node.Nodes, indent + "  ");
+            return text;
         }
 
         public static T Field<T>(object owner, string name)
