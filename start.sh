@@ -3,7 +3,13 @@
 # current display. Optional arguments: language number, user name.
 set -euo pipefail
 cd "$(dirname "$0")"
-command -v mono >/dev/null || { apt-get update; DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete; }
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+command -v xdg-open >/dev/null || need+=(xdg-utils)
+if [ ${#need[@]} -gt 0 ]; then
+    apt-get update
+    DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
+fi
 002_BelvaTra/database/bralerio-db.sh
 dotnet build 002_BelvaTra/BelvaTra.csproj
 cd 002_BelvaTra/bin/Debug/net48

@@ -562,6 +562,14 @@ namespace BelvaTra
                 // The chosen file is started by name, so it opens in the program associated with
                 // its extension.
                 myProcess.StartInfo.FileName = OpenFileDialog.FileName;
+                // Mono's shell execute does not fall back to the desktop's opener for a file that is
+                // not a program, so on Unix the file is handed to xdg-open, with the backslashes
+                // that the start folder was joined with turned into slashes.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    myProcess.StartInfo.FileName = "xdg-open";
+                    myProcess.StartInfo.Arguments = "\"" + OpenFileDialog.FileName.Replace('\\', '/') + "\"";
+                }
                 this.L_Filename.Text = OpenFileDialog.FileName;
                 myProcess.Start();
 
@@ -872,8 +880,9 @@ namespace BelvaTra
                                 // so there is nothing to flush.
                                 if (Tabellen_Beziehung != "")
                                     generateFile.setTabelle(Tabellen_Beziehung, stearr, ClassID_FF_NAME, Where_Str);
-                                // A group node whose table differs still flushes the previous
-                                // batch, but only a leaf opens a new one.
+                                // A group node whose table differs flushes the previous batch
+                                // and closes it, so its fields do not flush it again; only a leaf
+                                // opens a new one.
                                 if (RD.GetNodeCount(false) <= 0)
                                 {
                                     Stamm = (TFelder)RD.Value;
@@ -883,6 +892,8 @@ namespace BelvaTra
                                     stearr = new ArrayList();
                                     stearr.Add(Stamm);
                                 }
+                                else
+                                    Tabellen_Beziehung = "";
                             }
                         }
                     }

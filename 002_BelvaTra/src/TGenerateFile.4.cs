@@ -192,10 +192,10 @@ namespace BelvaTra
 		}
 		protected String tausche_LF(String text)
 		{
-			// Null passes through unchanged; line feeds become the numeric reference text for a
-			// line break.
+			// Null passes through unchanged; line feeds become the numeric reference for a line
+			// break.
 			if(text!=null)
-		    		text=text.Replace("\n","&#10");
+		    		text=text.Replace("\n","&#10;");
 			return text;
 		}
 

@@ -274,7 +274,7 @@ namespace BelvaTra {
 			for(j=0;j<liste_Messserien.Count;j++) {
 										dataadapter = new FbDataAdapter();
 										dataadapter.SelectCommand = new FbCommand();
-										dataadapter.SelectCommand.Connection = fbconnection;
+										dataadapter.SelectCommand.Connection = fbcon;
 										dataadapter.SelectCommand.CommandText ="Select * from ST_2500 where ST_2501_MID=?"; 
 										dataadapter.SelectCommand.Parameters.Clear();
 										dataadapter.SelectCommand.Parameters.Add ("@ID",liste_Messserien[j].ToString());

@@ -28,7 +28,7 @@ namespace BelvaTra.Tests
             return 0;
         }
 
-        public static string Run(string scenario)
+        public static string Run(string scenario, string variable = null, string value = null)
         {
             string exe = new Uri(typeof(FormRunner).Assembly.CodeBase).LocalPath;
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" 1 tester " + scenario);
@@ -36,6 +36,7 @@ namespace BelvaTra.Tests
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             start.WorkingDirectory = Path.GetDirectoryName(exe);
+            if (variable != null) start.EnvironmentVariables[variable] = value;
             using (Process child = Process.Start(start))
             {
                 var output = child.StandardOutput.ReadToEndAsync();
@@ -52,7 +53,7 @@ namespace BelvaTra.Tests
 
         /// <summary>
         /// Answers the dialogs that the next step of the scenario opens, one after the other: a file
-        /// dialog with its file name, a message box (null) by its button.
+        /// dialog with its file name, or as it stands (null), a message box by its button.
         /// </summary>
         public static void Answer(params string[] fileNames)
         {
@@ -65,7 +66,7 @@ namespace BelvaTra.Tests
                 Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
                 if (Application.OpenForms.Count <= forms || dialog == answered) return;
                 foreach (Control box in All(dialog))
-                    if (box is ComboBox && ((ComboBox)box).DropDownStyle == ComboBoxStyle.DropDown) box.Text = fileNames[next];
+                    if (box is ComboBox && ((ComboBox)box).DropDownStyle == ComboBoxStyle.DropDown && fileNames[next] != null) box.Text = fileNames[next];
                 answered = dialog;
                 if (++next == fileNames.Length) timer.Stop();
                 ((Button)dialog.AcceptButton).PerformClick();
@@ -89,6 +90,12 @@ namespace BelvaTra.Tests
             foreach (RadTreeNode node in nodes)
                 text += indent + node.Text + "|" + node.CheckState + "|" + node.Enabled + Dump(node.Nodes, indent + "  ");
             return text;
+        }
+
+        /// <summary>Raises a control's Click event, also where its page is not the one shown.</summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
 
         public static T Field<T>(object owner, string name)
