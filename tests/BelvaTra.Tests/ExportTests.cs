@@ -83,10 +83,32 @@ namespace BelvaTra.Tests
             Assert.Equal(new[] { "NR_" + folders[0].Substring(5) + ".xml", "notes.txt", "second.txt" }, files);
         }
 
-        internal static string GenerateAll(MainForm form)
+        [Fact]
+        public void AbortStopsARunningGeneration()
+        {
+            Prepare("ACTIVITY", Enumerable.Range(9201, 4).ToArray());
+            for (int mid = 9205; mid <= 9212; mid++) TestSeries.Add(mid);
+            string shown = FormRunner.Run("ExportTests.GenerateAndAbort");
+            for (int mid = 9205; mid <= 9212; mid++) TestSeries.Remove(mid);
+
+            Assert.Equal("|False", shown.Trim());
+        }
+
+        internal static string GenerateAndAbort(MainForm form)
+        {
+            Timer abort = new Timer();
+            abort.Interval = 1000;
+            abort.Tick += delegate { abort.Stop(); FormRunner.Click(FormRunner.Field<Button>(form, "B_Abort")); };
+            abort.Start();
+            return GenerateAll(form, 9212) + "|" + FormRunner.Field<Panel>(form, "p_wait_results").Visible;
+        }
+
+        internal static string GenerateAll(MainForm form) { return GenerateAll(form, 9202); }
+
+        static string GenerateAll(MainForm form, int last)
         {
             DataGridView grid = FormRunner.Field<DataGridView>(form, "dataGridView1");
-            foreach (DataGridViewRow row in grid.Rows) row.Selected = (int)row.Cells[0].Value >= 9201 && (int)row.Cells[0].Value <= 9202;
+            foreach (DataGridViewRow row in grid.Rows) row.Selected = (int)row.Cells[0].Value >= 9201 && (int)row.Cells[0].Value <= last;
             RadPageView pages = FormRunner.Field<RadPageView>(form, "radPageView1");
             pages.SelectedPage = FormRunner.Field<RadPageViewPage>(form, "radPageViewPage2");
             FormRunner.Field<RadTreeView>(form, "tree_select").Nodes[0].Checked = true;
