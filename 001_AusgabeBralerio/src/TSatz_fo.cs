@@ -8,8 +8,7 @@ using System.IO;
 using System.Collections.Generic;
 using Telerik.WinControls.UI;
 using System.Text;
-using TVegaCommon;
-using Shared.ScriptFunctions;
+using System.Diagnostics;
 
 
 namespace Ausgabe_Bralerio
@@ -429,6 +428,125 @@ namespace Ausgabe_Bralerio
                 }
             }
             return mListe_Rechte;
+        }
+
+        public TSatz_fo()
+        {
+            uebersetzer = new TUebersetzer();
+        }
+
+        /// <summary>
+        /// Keeps the folder that Protokoll_Messerie_XML writes its XSL-FO and PDF files into.
+        /// </summary>
+        public void setzePath(string path)
+        {
+            pathApplication = path;
+        }
+
+        /// <summary>
+        /// The protocol of series aMID as a PDF: heading, the series' values, its measured values and
+        /// its files (each written into path). Apache FOP renders the XSL-FO file written into the
+        /// folder of setzePath.
+        /// </summary>
+        public MemoryStream Protokoll_Messerie_XML(int aMID, string aCon, int aSprache, string path, string aUser)
+        {
+            mCon = aCon;
+            mSprache = aSprache;
+            uebersetzerliste = uebersetzer.ermittel_Liste(aSprache, 0, aCon);
+
+            DataTable serie = lesen("Select * from ST_0000 where ST_0001_MEASUREID=?", aMID);
+            mZeilen = serie.Rows;
+            string[] felder = { "ST_0001_MEASUREID", "ST_0002_INSTITUTEID", "ST_0004_STUDYID", "ST_0005_INPUTDATE", "ST_0010_INTERN_CODE", "ST_0091_OECD" };
+            string[] werte = new string[felder.Length];
+            for (int i = 0; i < felder.Length; i++)
+                werte[i] = (mZeilen.Count > 0 && !(mZeilen[0][felder[i]] is DBNull)) ? mZeilen[0][felder[i]].ToString() : "";
+            if (mZeilen.Count > 0 && !(mZeilen[0]["ST_0005_INPUTDATE"] is DBNull))
+                werte[3] = ((DateTime)mZeilen[0]["ST_0005_INPUTDATE"]).ToString("yyyy/MM/dd");
+
+            StringBuilder fo = new StringBuilder();
+            fo.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<fo:root xmlns:fo=\"http://www.w3.org/1999/XSL/Format\">\n");
+            fo.Append("<fo:layout-master-set><fo:simple-page-master master-name=\"A4\" page-height=\"29.7cm\" page-width=\"21cm\" margin=\"2cm\">");
+            fo.Append("<fo:region-body/></fo:simple-page-master></fo:layout-master-set>\n");
+            fo.Append("<fo:page-sequence master-reference=\"A4\"><fo:flow flow-name=\"xsl-region-body\" font-family=\"Helvetica\" font-size=\"10pt\">\n");
+            fo.Append(foBlock(getTextformUebersetzer(1, uebersetzerliste) + " " + aMID, "font-size=\"16pt\" font-weight=\"bold\""));
+            fo.Append(foBlock(aUser, "space-after=\"12pt\""));
+
+            fo.Append(foTabelleAnfang(2));
+            fo.Append(foZeile(getTextformUebersetzer(1, uebersetzerliste), werte[0] == "" ? "-" : werte[0]));
+            fo.Append(foZeile(getTextformUebersetzer(2, uebersetzerliste), getStammbezeichnug("UM_0501_IID", "", "UM_0502_INSTITUTE", "UM_0500_INSTITUTE", werte[1])));
+            fo.Append(foZeile(getTextformUebersetzer(4, uebersetzerliste), getStammbezeichnug("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", werte[2])));
+            fo.Append(foZeile(getTextformUebersetzer(5, uebersetzerliste), werte[3] == "" ? "-" : werte[3]));
+            fo.Append(foZeile(getTextformUebersetzer(10, uebersetzerliste), werte[4] == "" ? "-" : werte[4]));
+            fo.Append(foZeile(getTextformUebersetzer(91, uebersetzerliste), werte[5] == "" ? "-" : getBezeichnungfromBasicDatatable(9, Convert.ToInt32(werte[5]))));
+            fo.Append("</fo:table-body></fo:table>\n");
+
+            DataRowCollection messwerte = lesen("Select * from ST_11100 where ST_11101_MID=? order by ST_11104_ISID,ST_11103_RSID", aMID).Rows;
+            if (messwerte.Count > 0)
+            {
+                fo.Append(foTabelleAnfang(3));
+                foreach (DataRow messwert in messwerte)
+                    fo.Append(foZeile(messwert["ST_11130_CAPTION"].ToString(), messwert["ST_11150_VALUE"].ToString(),
+                        messwert["ST_11151_VALUE_UNIT"] is DBNull ? "" : getBezeichnungfromDimTable(11151, Convert.ToInt32(messwert["ST_11151_VALUE_UNIT"]))));
+                fo.Append("</fo:table-body></fo:table>\n");
+            }
+
+            DataRowCollection dateien = lesen("Select ST_2501_MID,ST_2502_FILE_ID,ST_2503_FILEPOSITION,ST_2511_FILENAME from ST_2500 where ST_2501_MID=?", aMID).Rows;
+            if (dateien.Count > 0)
+                fo.Append(foBlock("", "space-before=\"12pt\""));
+            foreach (DataRow datei in dateien)
+            {
+                fo.Append(foBlock(datei["ST_2511_FILENAME"].ToString(), ""));
+                writeDatei(datei["ST_2501_MID"].ToString(), datei["ST_2502_FILE_ID"].ToString(), datei["ST_2503_FILEPOSITION"].ToString(), datei["ST_2511_FILENAME"].ToString(), path);
+            }
+            fo.Append("</fo:flow></fo:page-sequence>\n</fo:root>\n");
+
+            string foDatei = Path.Combine(pathApplication, "Protokoll_" + aMID + ".fo");
+            string pdfDatei = Path.ChangeExtension(foDatei, ".pdf");
+            File.WriteAllText(foDatei, fo.ToString(), new UTF8Encoding(false));
+            ProcessStartInfo start = new ProcessStartInfo("fop", "-q -fo \"" + foDatei + "\" -pdf \"" + pdfDatei + "\"");
+            start.UseShellExecute = false;
+            start.RedirectStandardError = true;
+            using (Process fop = Process.Start(start))
+            {
+                string fehler = fop.StandardError.ReadToEnd();
+                fop.WaitForExit();
+                if (fop.ExitCode != 0)
+                    throw new InvalidOperationException("fop: " + fehler);
+            }
+            return new MemoryStream(File.ReadAllBytes(pdfDatei));
+        }
+
+        /// <summary>
+        /// Rows of a query whose one parameter is the series number.
+        /// </summary>
+        private DataTable lesen(string sql, int mid)
+        {
+            DataTable tabelle = new DataTable();
+            FbDataAdapter adapter = new FbDataAdapter(sql, new FbConnection(mCon));
+            adapter.SelectCommand.Parameters.Add("@MID", mid);
+            adapter.Fill(tabelle);
+            return tabelle;
+        }
+
+        private string foBlock(string text, string attribute)
+        {
+            return "<fo:block " + attribute + ">" + ReplaceFoSonderzeichen(setzeLeerzeichen(text)) + "</fo:block>\n";
+        }
+
+        private string foTabelleAnfang(int spalten)
+        {
+            string text = "<fo:table table-layout=\"fixed\" width=\"100%\" space-after=\"12pt\">";
+            for (int i = 0; i < spalten; i++)
+                text += "<fo:table-column column-width=\"proportional-column-width(1)\"/>";
+            return text + "<fo:table-body>\n";
+        }
+
+        private string foZeile(params string[] zellen)
+        {
+            string text = "<fo:table-row>";
+            foreach (string zelle in zellen)
+                text += "<fo:table-cell border=\"0.5pt solid black\" padding=\"2pt\">" + foBlock(zelle, "") + "</fo:table-cell>";
+            return text + "</fo:table-row>\n";
         }
 
         string mCulture;

@@ -100,12 +100,12 @@ namespace BelvaTra.Tests
             abort.Interval = 1000;
             abort.Tick += delegate { abort.Stop(); FormRunner.Click(FormRunner.Field<Button>(form, "B_Abort")); };
             abort.Start();
-            return GenerateAll(form, 9212) + "|" + FormRunner.Field<Panel>(form, "p_wait_results").Visible;
+            return GenerateUpTo(form, 9212) + "|" + FormRunner.Field<Panel>(form, "p_wait_results").Visible;
         }
 
-        internal static string GenerateAll(MainForm form) { return GenerateAll(form, 9202); }
+        internal static string GenerateAll(MainForm form) { return GenerateUpTo(form, 9202); }
 
-        static string GenerateAll(MainForm form, int last)
+        static string GenerateUpTo(MainForm form, int last)
         {
             DataGridView grid = FormRunner.Field<DataGridView>(form, "dataGridView1");
             foreach (DataGridViewRow row in grid.Rows) row.Selected = (int)row.Cells[0].Value >= 9201 && (int)row.Cells[0].Value <= last;

@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Ausgabe_Bralerio;
+using Xunit;
+
+namespace BelvaTra.Tests
+{
+    /// <summary>Jobs 11 and 12: the protocol PDF of a series and the rights of a user.</summary>
+    public class AusgabeTests
+    {
+        static string PdfText(MemoryStream pdf, string folder)
+        {
+            Assert.Equal(0, pdf.Position);
+            string file = Path.Combine(folder, "read.pdf");
+            File.WriteAllBytes(file, pdf.ToArray());
+            ProcessStartInfo start = new ProcessStartInfo("pdftotext", "\"" + file + "\" -");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process pdftotext = Process.Start(start))
+                return pdftotext.StandardOutput.ReadToEnd();
+        }
+
+        static string Folder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ausgabe-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        [Fact]
+        public void ProtocolShowsTheSeriesItsMeasuredValuesAndFiles()
+        {
+            TestSeries.Add(9250);
+            Database.Execute("update ST_0000 set ST_0004_STUDYID=NULL where ST_0001_MEASUREID=9250");
+            string folder = Folder();
+            ISatz_fo satz = new TSatz_fo();
+            satz.setzePath(folder);
+
+            string text = PdfText(satz.Protokoll_Messerie_XML(9250, Database.Con, 1, folder, "Tester & Co"), folder);
+
+            Assert.Contains("Measure ID 9250", text);
+            Assert.Contains("Tester & Co", text);
+            Assert.Contains("EXPORT9250", text);
+            Assert.Contains("2026/03/07", text);
+            Assert.Contains("Manufacturing", text);
+            Assert.Contains("12.5", text);
+            Assert.Contains("mg/m3", text);
+            Assert.Contains("notes.txt", text);
+            Assert.Equal("attached notes", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+            Assert.True(File.Exists(Path.Combine(folder, "Protokoll_9250.fo")));
+        }
+
+        [Fact]
+        public void ProtocolOfAnUnknownSeriesShowsDashes()
+        {
+            TestSeries.Remove(9251);
+            string folder = Folder();
+            ISatz_fo satz = new TSatz_fo();
+            satz.setzePath(folder);
+
+            string text = PdfText(satz.Protokoll_Messerie_XML(9251, Database.Con, 1, folder, "Tester"), folder);
+
+            Assert.Contains("Measure ID 9251", text);
+            Assert.Contains("Internal code", text);
+            Assert.DoesNotContain("mg/m3", text);
+            Assert.DoesNotContain("EXPORT", text);
+            Assert.True(text.Split('\n').Count(line => line.Trim() == "-") >= 6, text);
+        }
+
+        [Fact]
+        public void RightsAreTheApplicationsOfTheUsersRole()
+        {
+            Database.Execute("delete from USERSINROLES where USERNAME in ('job12', 'other')");
+            Database.Execute("delete from ROLES where ROLENAME in ('EXPORTER', 'READER')");
+            Database.Execute("insert into USERSINROLES values ('job12', 'EXPORTER')");
+            Database.Execute("insert into ROLES values ('EXPORTER', 'BelvaTra')");
+            Database.Execute("insert into ROLES values ('EXPORTER', 'Ausgabe')");
+            Database.Execute("insert into ROLES values ('READER', 'Viewer')");
+            ISatz_fo satz = new TSatz_fo();
+
+            ArrayList rights = satz.ermittelRechte("job12", Database.Con);
+            rights.Sort();
+
+            Assert.Equal(new object[] { "Ausgabe", "BelvaTra" }, rights.ToArray());
+            Assert.Empty(satz.ermittelRechte("nobody", Database.Con));
+        }
+    }
+}
