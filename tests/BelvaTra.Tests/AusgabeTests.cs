@@ -11,8 +11,17 @@ namespace BelvaTra.Tests
     /// <summary>Jobs 11 and 12: the protocol PDF of a series and the rights of a user.</summary>
     public class AusgabeTests
     {
-        static string PdfText(MemoryStream pdf, string folder)
+        /// <summary>
+        /// The protocol's text (pdftotext), with the FO file in folder (setzePath) and the series'
+        /// files in folder/files.
+        /// </summary>
+        static string Protocol(int mid, string user, string folder)
         {
+            Directory.CreateDirectory(Path.Combine(folder, "files"));
+            ISatz_fo satz = new TSatz_fo();
+            satz.setzePath(folder);
+            MemoryStream pdf = satz.Protokoll_Messerie_XML(mid, Database.Con, 1, Path.Combine(folder, "files"), user);
+
             Assert.Equal(0, pdf.Position);
             string file = Path.Combine(folder, "read.pdf");
             File.WriteAllBytes(file, pdf.ToArray());
@@ -23,23 +32,15 @@ namespace BelvaTra.Tests
                 return pdftotext.StandardOutput.ReadToEnd();
         }
 
-        static string Folder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "ausgabe-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "ausgabe-" + Guid.NewGuid().ToString("N"));
 
         [Fact]
         public void ProtocolShowsTheSeriesItsMeasuredValuesAndFiles()
         {
             TestSeries.Add(9250);
             Database.Execute("update ST_0000 set ST_0004_STUDYID=NULL where ST_0001_MEASUREID=9250");
-            string folder = Folder();
-            ISatz_fo satz = new TSatz_fo();
-            satz.setzePath(folder);
 
-            string text = PdfText(satz.Protokoll_Messerie_XML(9250, Database.Con, 1, folder, "Tester & Co"), folder);
+            string text = Protocol(9250, "Tester & Co", Folder);
 
             Assert.Contains("Measure ID 9250", text);
             Assert.Contains("Tester & Co", text);
@@ -49,19 +50,16 @@ namespace BelvaTra.Tests
             Assert.Contains("12.5", text);
             Assert.Contains("mg/m3", text);
             Assert.Contains("notes.txt", text);
-            Assert.Equal("attached notes", File.ReadAllText(Path.Combine(folder, "notes.txt")));
-            Assert.True(File.Exists(Path.Combine(folder, "Protokoll_9250.fo")));
+            Assert.Equal("attached notes", File.ReadAllText(Path.Combine(Folder, "files", "notes.txt")));
+            Assert.True(File.Exists(Path.Combine(Folder, "Protokoll_9250.fo")));
         }
 
         [Fact]
         public void ProtocolOfAnUnknownSeriesShowsDashes()
         {
             TestSeries.Remove(9251);
-            string folder = Folder();
-            ISatz_fo satz = new TSatz_fo();
-            satz.setzePath(folder);
 
-            string text = PdfText(satz.Protokoll_Messerie_XML(9251, Database.Con, 1, folder, "Tester"), folder);
+            string text = Protocol(9251, "Tester", Folder);
 
             Assert.Contains("Measure ID 9251", text);
             Assert.Contains("Internal code", text);

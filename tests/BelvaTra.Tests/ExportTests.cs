@@ -19,8 +19,7 @@ namespace BelvaTra.Tests
         {
             for (int mid = 9201; mid <= 9204; mid++) TestSeries.Remove(mid);
             foreach (int mid in series) TestSeries.Add(mid);
-            File.WriteAllLines(Path.Combine(Dir, "bralerio.ini"), new[] { "[Database]", "dbPfad=", "Host=localhost", "servertype=0",
-                "[Export]", "Sortierkriterium=" + criterion, "XMLExportFile=" });
+            SelectionTests.Ini(criterion, "");
             if (Directory.Exists(Path.Combine(Dir, "Export"))) Directory.Delete(Path.Combine(Dir, "Export"), true);
         }
 

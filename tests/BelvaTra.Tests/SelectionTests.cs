@@ -10,7 +10,7 @@ namespace BelvaTra.Tests
     {
         static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
-        static void Ini(string criterion, string file)
+        internal static void Ini(string criterion, string file)
         {
             File.WriteAllLines(Path.Combine(Dir, "bralerio.ini"), new[] { "[Database]", "dbPfad=", "Host=localhost", "servertype=0",
                 "[Export]", "Sortierkriterium=" + criterion, "XMLExportFile=" + file });
