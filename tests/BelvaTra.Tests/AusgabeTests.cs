@@ -9,8 +9,15 @@ using Xunit;
 namespace BelvaTra.Tests
 {
     /// <summary>Jobs 11 and 12: the protocol PDF of a series and the rights of a user.</summary>
-    public class AusgabeTests
+    public class AusgabeTests : IDisposable
     {
+        public void Dispose()
+        {
+            TestSeries.Remove(9250);
+            Database.Execute("delete from USERSINROLES where USERNAME='job12'");
+            Database.Execute("delete from ROLES where ROLENAME in ('EXPORTER', 'READER')");
+        }
+
         /// <summary>
         /// The protocol's text (pdftotext), with the FO file in folder (setzePath) and the series'
         /// files in folder/files.
@@ -71,8 +78,6 @@ namespace BelvaTra.Tests
         [Fact]
         public void RightsAreTheApplicationsOfTheUsersRole()
         {
-            Database.Execute("delete from USERSINROLES where USERNAME in ('job12', 'other')");
-            Database.Execute("delete from ROLES where ROLENAME in ('EXPORTER', 'READER')");
             Database.Execute("insert into USERSINROLES values ('job12', 'EXPORTER')");
             Database.Execute("insert into ROLES values ('EXPORTER', 'BelvaTra')");
             Database.Execute("insert into ROLES values ('EXPORTER', 'Ausgabe')");

@@ -11,9 +11,14 @@ using Xunit;
 namespace BelvaTra.Tests
 {
     /// <summary>Jobs 7 to 10: generate, save and open the export, and the CSV export.</summary>
-    public class ExportTests
+    public class ExportTests : IDisposable
     {
         static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+
+        public void Dispose()
+        {
+            for (int mid = 9201; mid <= 9204; mid++) TestSeries.Remove(mid);
+        }
 
         static void Prepare(string criterion, params int[] series)
         {
