@@ -166,10 +166,7 @@ namespace Telerik.WinControls.UI
                 base.Nodes.Clear();
                 if (value != null)
                     foreach (RadTreeNode root in TreeBinder.Build((System.Data.DataTable)value, DisplayMember, ValueMember, ChildMember, ParentMember))
-                    {
                         base.Nodes.Add(root);
-                        ShowStates(root);
-                    }
                 EndUpdate();
             }
         }
@@ -216,12 +213,6 @@ namespace Telerik.WinControls.UI
                 yield return node;
                 foreach (RadTreeNode below in All(node.Nodes)) yield return below;
             }
-        }
-
-        private void ShowStates(RadTreeNode node)
-        {
-            ShowState(node);
-            foreach (RadTreeNode child in node.Nodes) ShowStates(child);
         }
 
         internal void ShowState(RadTreeNode node)
