@@ -60,6 +60,7 @@ namespace Ausgabe_Bralerio
             mAdapterBralerio.SelectCommand.Parameters.Add("@Sprache", mSprache);
 
             int result = mAdapterBralerio.Fill(mTableBralerio);
+            mSqlConn.Close();
             if (result > 0)
             {
                 if(mTableBralerio.Rows[0]["BD_DESCRIPTION"].ToString().Equals(""))
@@ -153,6 +154,7 @@ namespace Ausgabe_Bralerio
                 }
 
                 mAdapterBralerio.Fill(mTableBralerio);
+                mSqlConn.Close();
 
                 if (mTableBralerio.Rows.Count > 0)
                 {
@@ -191,6 +193,7 @@ namespace Ausgabe_Bralerio
             mAdapterBralerio.SelectCommand.Parameters.Add("@Sprache", mSprache);
 
             int result = mAdapterBralerio.Fill(mTableBralerio);
+            mSqlConn.Close();
             if (result > 0)
             {
                 if (mTableBralerio.Rows[0]["VDIM_DIM"].ToString().Equals(""))
@@ -227,6 +230,7 @@ namespace Ausgabe_Bralerio
             mAdapterBralerio.SelectCommand.Parameters.Add("@Sprache", mSprache);
 
             int result = mAdapterBralerio.Fill(mTableBralerio);
+            mSqlConn.Close();
             if (result > 0)
             {
                 if (mTableBralerio.Rows[0]["VVDIM_DIM"].ToString().Equals(""))
@@ -269,18 +273,24 @@ namespace Ausgabe_Bralerio
             BinaryWriter bw = new BinaryWriter(fs, Encoding.UTF8);
             
             // If several rows match, their blobs are appended one after another into the same
-            // file.
-            while (dr.Read())
+            // file. Reader, file and connection are closed also when reading or writing fails.
+            try
             {
-                // The "as" cast gives null for a DB null value, so BinaryWriter.Write would throw
-                // on it.
-                ba = dr[0] as byte[];
-                bw.Write(ba);
-                bw.Flush();
+                while (dr.Read())
+                {
+                    // The "as" cast gives null for a DB null value, which adds nothing to the file.
+                    ba = dr[0] as byte[];
+                    if (ba != null)
+                        bw.Write(ba);
+                    bw.Flush();
+                }
             }
-
-            dr.Close();
-            bw.Close();
+            finally
+            {
+                dr.Close();
+                bw.Close();
+                mSqlConn.Close();
+            }
         }
 
         /// <summary>
@@ -330,19 +340,29 @@ namespace Ausgabe_Bralerio
                     FileStream fs = new FileStream(path + "\\" + ds1.Tables[0].Rows[0]["NP_Filename"].ToString(), FileMode.Create, FileAccess.Write);
                     BinaryWriter bw = new BinaryWriter(fs, Encoding.UTF8);
 
-                    while (dr.Read())
+                    try
                     {
-                        byte[] ba = dr[0] as byte[];
-                        bw.Write(ba);
-                        bw.Flush();
+                        while (dr.Read())
+                        {
+                            byte[] ba = dr[0] as byte[];
+                            if (ba != null)
+                                bw.Write(ba);
+                            bw.Flush();
+                        }
                     }
-
-                    dr.Close();
-                    bw.Close();
+                    finally
+                    {
+                        dr.Close();
+                        bw.Close();
+                        mSqlConn.Close();
+                    }
                     return (path + "\\" + ds1.Tables[0].Rows[0]["NP_Filename"].ToString());
                 }
                 else
+                {
+                    mSqlConn.Close();
                     return "";
+                }
             }
             else
                 return "";
@@ -405,6 +425,8 @@ namespace Ausgabe_Bralerio
             mAdapterBralerio.SelectCommand.Parameters.Add("@USERNAME", user);
 
             int result = mAdapterBralerio.Fill(mTableBralerio);
+            // The role query below opens and closes the connection itself.
+            mSqlConn.Close();
             if (result > 0)
             {
                 mAdapterBralerio.SelectCommand.CommandText = "Select * from ROLES where ROLENAME=?";

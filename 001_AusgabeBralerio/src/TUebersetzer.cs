@@ -99,10 +99,12 @@ namespace Ausgabe_Bralerio
             dataAdapter.SelectCommand = command;
             try
             {
-                fBConnection = new FbConnection(con);
-                fBConnection.Open();
-                command.Connection = fBConnection;
-                dataAdapter.Fill(dataTable);
+                using (fBConnection = new FbConnection(con))
+                {
+                    fBConnection.Open();
+                    command.Connection = fBConnection;
+                    dataAdapter.Fill(dataTable);
+                }
             }
             catch (FbException ex)
             {
@@ -152,9 +154,11 @@ namespace Ausgabe_Bralerio
             List<TListeUebersetzungen> uebersetzer_button
         )
         {
-            // Every call, recursive ones included, creates a fresh ToolTip and replaces this
-            // field, so it ends up holding the last one.
-            this.tooltip = new ToolTip();
+            // The recursive calls run on this same instance, so all controls share one ToolTip.
+            if (this.tooltip == null)
+            {
+                this.tooltip = new ToolTip();
+            }
             // Leaf controls with Tag above 80000 take text and tooltip from uebersetzer_button at
             // Tag minus 80000, e.g. 80012 gives ind 12. A null Tag converts to 0 and is skipped.
             if (ctrl.Controls.Count == 0)

@@ -46,8 +46,12 @@ namespace BelvaTra.Tests
         {
             TestSeries.Add(9250);
             Database.Execute("update ST_0000 set ST_0004_STUDYID=NULL where ST_0001_MEASUREID=9250");
+            Database.Execute("insert into ST_2500 values (9250, 2, 1, 'empty.txt', NULL)");
+            int open = Database.OpenConnections();
 
             string text = Protocol(9250, "Tester & Co", Folder);
+
+            Assert.Equal(open, Database.OpenConnections());
 
             Assert.Contains("Measure ID 9250", text);
             Assert.Contains("Tester & Co", text);
@@ -58,6 +62,8 @@ namespace BelvaTra.Tests
             Assert.Contains("mg/m3", text);
             Assert.Contains("notes.txt", text);
             Assert.Equal("attached notes", File.ReadAllText(Path.Combine(Folder, "files", "notes.txt")));
+            Assert.Contains("empty.txt", text);
+            Assert.Equal(0, new FileInfo(Path.Combine(Folder, "files", "empty.txt")).Length);
             Assert.True(File.Exists(Path.Combine(Folder, "Protokoll_9250.fo")));
         }
 
@@ -83,12 +89,14 @@ namespace BelvaTra.Tests
             Database.Execute("insert into ROLES values ('EXPORTER', 'Ausgabe')");
             Database.Execute("insert into ROLES values ('READER', 'Viewer')");
             ISatz_fo satz = new TSatz_fo();
+            int open = Database.OpenConnections();
 
             ArrayList rights = satz.ermittelRechte("job12", Database.Con);
             rights.Sort();
 
             Assert.Equal(new object[] { "Ausgabe", "BelvaTra" }, rights.ToArray());
             Assert.Empty(satz.ermittelRechte("nobody", Database.Con));
+            Assert.Equal(open, Database.OpenConnections());
         }
     }
 }

@@ -17,5 +17,17 @@ namespace BelvaTra.Tests
                 command.ExecuteNonQuery();
             }
         }
+
+        /// <summary>The connections that this process holds open to the database, this query's own left out.</summary>
+        public static int OpenConnections()
+        {
+            using (FbConnection connection = new FbConnection(Con))
+            {
+                connection.Open();
+                FbCommand command = new FbCommand("select count(*) from MON$ATTACHMENTS where MON$REMOTE_PID=? and MON$ATTACHMENT_ID<>CURRENT_CONNECTION", connection);
+                command.Parameters.Add(new FbParameter { Value = System.Diagnostics.Process.GetCurrentProcess().Id });
+                return System.Convert.ToInt32(command.ExecuteScalar());
+            }
+        }
     }
 }
