@@ -75,10 +75,10 @@ namespace BelvaTra
                 {
                     TFelder f = (TFelder)obj;
                     // Outside ACTIVITY sorting, the activity rows come from a per-record table
-                    // whose name is the base name followed by the digits of zaehler and zindex.
-                    // For example, zaehler "2" and zindex 1 give "ST_500021". Only the first row
+                    // whose name is the base name followed by zaehler and zindex joined by "_".
+                    // For example, zaehler "2" and zindex 1 give "ST_50002_1". Only the first row
                     // of that table is used.
-                    DataRowCollection rows = ds.Tables["ST_5000" + zaehler + zindex.ToString()].Rows;
+                    DataRowCollection rows = ds.Tables["ST_5000" + zaehler + "_" + zindex.ToString()].Rows;
                     if (rows.Count > 0)
                         xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_5005_AID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                     else
@@ -96,9 +96,9 @@ namespace BelvaTra
                     TFelder f = (TFelder)obj;
                     // A missing per-record table yields an empty cell instead of skipping it, so
                     // the cell count still matches the header columns.
-                    if (ds.Tables["ST_3000" + zaehler + zindex.ToString()] != null)
+                    if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + zindex.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()].Rows;
                         if (rows.Count > 0)
                             xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_3002_MPID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                         else
@@ -114,9 +114,9 @@ namespace BelvaTra
                 if (obj != null)
                 {
                     TFelder f = (TFelder)obj;
-                    if (ds.Tables["ST_3000" + zaehler + zindex.ToString()] != null)
+                    if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + zindex.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()].Rows;
                         if (rows.Count > 0)
                             xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_3003_SID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                         else
@@ -135,10 +135,10 @@ namespace BelvaTra
                 {
                     TFelder f = (TFelder)obj;
                     // Outside ACTIVITY sorting, the measuring point table name has one more level,
-                    // zindex2. For example, "ST_3000" with "2", 1 and 0 gives "ST_3000210".
-                    if (ds.Tables["ST_3000" + zaehler + zindex.ToString() + zindex2.ToString()] != null)
+                    // zindex2. For example, "ST_3000" with "2", 1 and 0 gives "ST_30002_1_0".
+                    if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + zindex.ToString() + zindex2.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()].Rows;
                         if (rows.Count > 0)
                             xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_3002_MPID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                         else
@@ -154,9 +154,9 @@ namespace BelvaTra
                 if (obj != null)
                 {
                     TFelder f = (TFelder)obj;
-                    if (ds.Tables["ST_3000" + zaehler + zindex.ToString() + zindex2.ToString()] != null)
+                    if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + zindex.ToString() + zindex2.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()].Rows;
                         if (rows.Count > 0)
                             xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_3003_SID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                         else
@@ -176,9 +176,9 @@ namespace BelvaTra
                 if (obj != null)
                 {
                     TFelder f = (TFelder)obj;
-                    if (ds.Tables["ST_9000" + zaehler + zindex.ToString()] != null)
+                    if (ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_9000" + zaehler + zindex.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString()].Rows;
                         // The variant is picked by zindex3 rather than row 0, so zindex3 must be
                         // below the row count of the per-record variant table.
                         if (rows.Count > 0)
@@ -200,9 +200,9 @@ namespace BelvaTra
                     TFelder f = (TFelder)obj;
                     // Same naming as the measuring point table for this sorting, with zaehler,
                     // zindex and zindex2 appended.
-                    if (ds.Tables["ST_9000" + zaehler + zindex.ToString() + zindex2.ToString()] != null)
+                    if (ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)
                     {
-                        DataRowCollection rows = ds.Tables["ST_9000" + zaehler + zindex.ToString() + zindex2.ToString()].Rows;
+                        DataRowCollection rows = ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()].Rows;
                         if (rows.Count > 0)
                             xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[zindex3]["ST_9004_VID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
                         else
@@ -316,7 +316,7 @@ namespace BelvaTra
                         if (marker != rows[wert]["ST_11110_MARKER"].ToString())
                         {
                             marker = rows[wert]["ST_11110_MARKER"].ToString();
-                            markertext = getBezeichnungfromBasicDatatable(11110, rows[wert]["ST_11110_MARKER"].ToString());
+                            markertext = replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(11110, rows[wert]["ST_11110_MARKER"].ToString()));
                             absatz = absatz +
                                       "<ss:Cell><ss:Data ss:Type=\"String\">" + markertext + "</ss:Data></ss:Cell>";
                         }
@@ -331,7 +331,7 @@ namespace BelvaTra
                         if (wcl != rows[wert]["ST_11120_PCLASS"].ToString())
                         {
                             wcl = rows[wert]["ST_11120_PCLASS"].ToString();
-                            wcltext = getBezeichnungfromBasicDatatable(11120, rows[wert]["ST_11120_PCLASS"].ToString());
+                            wcltext = replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(11120, rows[wert]["ST_11120_PCLASS"].ToString()));
                             absatz = absatz +
                                       "<ss:Cell><ss:Data ss:Type=\"String\">" + wcltext + "</ss:Data></ss:Cell>";
                         }
@@ -340,7 +340,7 @@ namespace BelvaTra
                                       "<ss:Cell><ss:Data ss:Type=\"String\">" + wcltext + "</ss:Data></ss:Cell>";
 
                         absatz = absatz +
-                                 "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[wert]["ST_11130_CAPTION"].ToString() + "</ss:Data></ss:Cell>";
+                                 "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(rows[wert]["ST_11130_CAPTION"].ToString()) + "</ss:Data></ss:Cell>";
 
                         // Both unit columns are resolved against the dimension table, unlike
                         // marker and class, which use the basic data table. The caches for the two
@@ -348,7 +348,7 @@ namespace BelvaTra
                         if (einheit != rows[wert]["ST_11141_P_SIZE_UNIT"].ToString())
                         {
                             einheit = rows[wert]["ST_11141_P_SIZE_UNIT"].ToString();
-                            einheittext = getBezeichnungfromDimTable(11141, rows[wert]["ST_11141_P_SIZE_UNIT"].ToString());
+                            einheittext = replaceXMLSonderzeichen(getBezeichnungfromDimTable(11141, rows[wert]["ST_11141_P_SIZE_UNIT"].ToString()));
                             absatz = absatz +
                                       "<ss:Cell><ss:Data ss:Type=\"String\">" + einheittext + "</ss:Data></ss:Cell>";
                         }
@@ -363,7 +363,7 @@ namespace BelvaTra
                         if (einheit2 != rows[wert]["ST_11151_VALUE_UNIT"].ToString())
                         {
                             einheit2 = rows[wert]["ST_11151_VALUE_UNIT"].ToString();
-                            einheittext2 = getBezeichnungfromDimTable(11151, rows[wert]["ST_11151_VALUE_UNIT"].ToString());
+                            einheittext2 = replaceXMLSonderzeichen(getBezeichnungfromDimTable(11151, rows[wert]["ST_11151_VALUE_UNIT"].ToString()));
                             absatz = absatz +
                                       "<ss:Cell><ss:Data ss:Type=\"String\">" + einheittext2 + "</ss:Data></ss:Cell>";
                         }

@@ -70,7 +70,7 @@ namespace BelvaTra
                                 "<ss:Style ss:ID=\"s70\">\n\r" +
                                 "<ss:Alignment ss:Vertical=\"Bottom\" ss:WrapText=\"1\"/>\n\r" +
                                 "<ss:Interior ss:Color=\"#FFC000\" ss:Pattern=\"Solid\"/>\n\r" +
-                                "<ss:Font ss:bold=\"1\" />\n\r" +
+                                "<ss:Font ss:Bold=\"1\" />\n\r" +
 								"</ss:Style>\n\r" +
                                 "<ss:Style ss:ID=\"s100\">\n\r" +
                                 "<ss:Alignment ss:Vertical=\"Bottom\" ss:WrapText=\"1\"/>\n\r" +
@@ -434,7 +434,7 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            p = dataadapter.Fill(ds, (((TTabellen)T).name + k + j));
+                                            p = dataadapter.Fill(ds, (((TTabellen)T).name + k + "_" + j));
                                         }
                                         //-----------------------
                                         // hole die Daten aus der "ST_2000" tabelle
@@ -453,7 +453,7 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            p = dataadapter.Fill(ds, "ST_5400" + k + j);
+                                            p = dataadapter.Fill(ds, "ST_5400" + k + "_" + j);
                                             if (p > 0)
                                             {
                                                 sql = generiereSQL(T);
@@ -467,8 +467,8 @@ namespace BelvaTra
                                                 dataadapter.SelectCommand.Parameters.Clear();
                                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                                 // Only the LID of the first link row is used.
-                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + j].Rows[0]["ST_5403_LID"]));
-                                                dataadapter.Fill(ds, T.name + k + j);
+                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + "_" + j].Rows[0]["ST_5403_LID"]));
+                                                dataadapter.Fill(ds, T.name + k + "_" + j);
                                             }
                                         }
                                         //-----------------------
@@ -486,10 +486,10 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            // This fills into the same "ST_5400" + k + j table as
+                                            // This fills into the same "ST_5400" + k + "_" + j table as
                                             // the "ST_2000" step. p is the number of rows this
                                             // call added.
-                                            p = dataadapter.Fill(ds, "ST_5400" + k + j);
+                                            p = dataadapter.Fill(ds, "ST_5400" + k + "_" + j);
                                             if (p > 0)     // es gehoeren mehrere lokale Kontrollen zu dieser ST_2000-Messworte-Tabelle
                                             {
                                                 sql = generiereSQL(T);
@@ -514,15 +514,15 @@ namespace BelvaTra
                                                 //----------------
                                                 dataadapter.SelectCommand.Parameters.Clear();
                                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + j].Rows[0]["ST_5403_LID"]));
+                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + "_" + j].Rows[0]["ST_5403_LID"]));
                                                 // The LCID values are bound in the same order as the
                                                 // placeholders written above: series id, LID, then
                                                 // one per link row.
                                                 for (u = 0; u <= p - 1; u++)
                                                 {
-                                                    dataadapter.SelectCommand.Parameters.Add("@LCID" + u, ds.Tables["ST_5400" + k + j].Rows[u]["ST_5404_LCID"]);
+                                                    dataadapter.SelectCommand.Parameters.Add("@LCID" + u, ds.Tables["ST_5400" + k + "_" + j].Rows[u]["ST_5404_LCID"]);
                                                 }
-                                                dataadapter.Fill(ds, T.name + k + j);
+                                                dataadapter.Fill(ds, T.name + k + "_" + j);
 
                                             }
                                         }
@@ -541,7 +541,7 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            p = dataadapter.Fill(ds, "ST_5400" + k + j);
+                                            p = dataadapter.Fill(ds, "ST_5400" + k + "_" + j);
                                             if (p > 0)
                                             {
                                                 sql = generiereSQL(T);
@@ -556,9 +556,9 @@ namespace BelvaTra
                                                 dataadapter.SelectCommand.CommandText = sql + " where " + id_feld + "=? and ST_4103_LID=? and ST_4104_LCID=?";
                                                 dataadapter.SelectCommand.Parameters.Clear();
                                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
-                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + j].Rows[0]["ST_5403_LID"]));
-                                                dataadapter.SelectCommand.Parameters.Add("@LCID", (ds.Tables["ST_5400" + k + j].Rows[0]["ST_5404_LCID"]));
-                                                dataadapter.Fill(ds, T.name + k + j);
+                                                dataadapter.SelectCommand.Parameters.Add("@LID", (ds.Tables["ST_5400" + k + "_" + j].Rows[0]["ST_5403_LID"]));
+                                                dataadapter.SelectCommand.Parameters.Add("@LCID", (ds.Tables["ST_5400" + k + "_" + j].Rows[0]["ST_5404_LCID"]));
+                                                dataadapter.Fill(ds, T.name + k + "_" + j);
                                             }
                                         }
                                         //-----------------------
@@ -579,7 +579,7 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            p = dataadapter.Fill(ds, "ST_5300" + k + j);
+                                            p = dataadapter.Fill(ds, "ST_5300" + k + "_" + j);
                                             //-------------
                                             if (p > 0)
                                             {
@@ -606,9 +606,9 @@ namespace BelvaTra
                                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                                 for (u = 0; u <= p - 1; u++)
                                                 {
-                                                    dataadapter.SelectCommand.Parameters.Add("@PRO" + u, ds.Tables["ST_5300" + k + j].Rows[u]["ST_5307_PRO"]);
+                                                    dataadapter.SelectCommand.Parameters.Add("@PRO" + u, ds.Tables["ST_5300" + k + "_" + j].Rows[u]["ST_5307_PRO"]);
                                                 }
-                                                dataadapter.Fill(ds, T.name + k + j);
+                                                dataadapter.Fill(ds, T.name + k + "_" + j);
 
                                             }
                                         }
@@ -634,7 +634,7 @@ namespace BelvaTra
                                                 dataadapter.SelectCommand.Parameters.Clear();
                                                 dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                                 dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                                dataadapter.Fill(ds, T.name + k + j);
+                                                dataadapter.Fill(ds, T.name + k + "_" + j);
                                             }
                                         }
                                         //-----------------------
@@ -654,10 +654,10 @@ namespace BelvaTra
                                             dataadapter.SelectCommand.Parameters.Clear();
                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                             dataadapter.SelectCommand.Parameters.Add("@AID", (Zeilen30[j]["ST_5805_AID"]));
-                                            dataadapter.Fill(ds, "ST_3100" + k + j);
+                                            dataadapter.Fill(ds, "ST_3100" + k + "_" + j);
                                             // The loop below runs once per link row. The DataSet
-                                            // table key adds w, as in "ST_3000" + k + j + w.
-                                            Zeilen4 = ds.Tables["ST_3100" + k + j].Rows;			// die Daten liegen unter der "ST_3000" Unterstruktur, die Tabelle selber heißt aber ST_3100
+                                            // table key adds w, as in "ST_3000" + k + "_" + j + "_" + w.
+                                            Zeilen4 = ds.Tables["ST_3100" + k + "_" + j].Rows;			// die Daten liegen unter der "ST_3000" Unterstruktur, die Tabelle selber heißt aber ST_3100
                                             //---------------
                                             if (Zeilen4.Count > 0)  // es gibt links rechts Prisma
                                             {
@@ -678,7 +678,7 @@ namespace BelvaTra
                                                     dataadapter.SelectCommand.Parameters.Add("@SID", (Zeilen4[w]["ST_3103_SID"]));
                                                     // The "ST_3000" detail for this SID is keyed with
                                                     // the extra w suffix.
-                                                    p = dataadapter.Fill(ds, T.name + k + j + w);
+                                                    p = dataadapter.Fill(ds, T.name + k + "_" + j + "_" + w);
                                                     //--------------------
                                                     if (p > 0)
                                                     {
@@ -698,11 +698,11 @@ namespace BelvaTra
                                                             dataadapter.SelectCommand.Parameters.Clear();
                                                             dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                                             dataadapter.SelectCommand.Parameters.Add("@SID", (Zeilen4[w]["ST_3103_SID"]));
-                                                            dataadapter.Fill(ds, T.name + k + j + w);
+                                                            dataadapter.Fill(ds, T.name + k + "_" + j + "_" + w);
                                                             // Zeilen9 is only reassigned when a "ST_9000"
                                                             // definition exists. Otherwise it keeps the rows
                                                             // from an earlier pass.
-                                                            Zeilen9 = ds.Tables[T.name + k + j + w].Rows;
+                                                            Zeilen9 = ds.Tables[T.name + k + "_" + j + "_" + w].Rows;
                                                         }
                                                         //--------------------
                                                         if (Zeilen9 != null)
@@ -718,21 +718,20 @@ namespace BelvaTra
                                                                     xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, n);
                                                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                                                     // Worker rows are indexed by k in the unsuffixed
                                                                     // "ST_8000" table rather than by a suffix.
                                                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                                                    // The multi-row fillers receive j as the row
-                                                                    // selector in this branch, and 0 in the branches
-                                                                    // where no values were found.
-                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j , j);
-                                                                    xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w , n);
+                                                                    // The multi-row fillers read the first row of the
+                                                                    // activity's own table, as in every branch.
+                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w , n);
                                                                     xml.xml += "</ss:Row>" + "\n\r";
                                                                 }
                                                             }
@@ -746,16 +745,16 @@ namespace BelvaTra
                                                                 xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, 0);
                                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j, j);
-                                                                xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w, 0);
+                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w, 0);
                                                                 xml.xml += "</ss:Row>" + "\n\r";
                                                             } // Ende ELSE
                                                         else
@@ -767,16 +766,16 @@ namespace BelvaTra
                                                             xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, 0);
                                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j, 0);
-                                                            xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w, 0);
+                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w, 0);
                                                             xml.xml += "</ss:Row>" + "\n\r";
                                                         }
                                                     }	// Ende IF (p > 0) ... es gibt welche aus der Prisma-Tabelle
@@ -790,16 +789,16 @@ namespace BelvaTra
                                                         xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, 0);
                                                         xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                                         xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                                         xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j, 0);
-                                                        xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w, 0);
+                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w, 0);
                                                         xml.xml += "</ss:Row>" + "\n\r";
 
                                                     }	// Ende -ELSE ----- IF (p > 0) ... es gibt welche aus der Prisma-Tabelle
@@ -815,16 +814,16 @@ namespace BelvaTra
                                                 xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, 0);
                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j, 0);
-                                                xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w, 0);
+                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w, 0);
                                                 xml.xml += "</ss:Row>" + "\n\r";
                                             }
                                         }
@@ -836,16 +835,16 @@ namespace BelvaTra
                                             xml = fuelleXML_mit_Sortierfelder(sortierkriterium, xml, ds, k.ToString(), liste_Messserien[y].ToString(), j, w, 0);
                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_0000", "", 0);
                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_1000,BAS_1100", "", 0);
-                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_2000", k + "_" + j, 0);
                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_8000", "", k);
-                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "" + j, 0);
-                                            xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "" + j);
-                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "" + j, 0);
-                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "" + j , j);
-                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "" + j , j);
-                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + j + w , 0);
-                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "" + j, 0);
-                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + j + w, 0);
+                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_4000", k + "_" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k + "_" + j);
+                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_5000", k + "_" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k + "_" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k + "_" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + j + "_" + w , 0);
+                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k + "_" + j, 0);
+                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + j + "_" + w, 0);
                                             xml.xml += "</ss:Row>" + "\n\r";
 
                                         }
@@ -1318,7 +1317,7 @@ namespace BelvaTra
                                                 dataadapter.SelectCommand.Parameters.Add("@SID", (Zeilen4[w]["ST_3103_SID"]));
                                                 // The key combines activity and link index. Example:
                                                 // k = 1, w = 0 gives "ST_300010".
-                                                p = dataadapter.Fill(ds, T.name + k + "" + w);
+                                                p = dataadapter.Fill(ds, T.name + k + "_" + w);
                                                 //--------------------
                                                 if (p > 0)
                                                 {
@@ -1339,8 +1338,8 @@ namespace BelvaTra
                                                         dataadapter.SelectCommand.Parameters.Clear();
                                                         dataadapter.SelectCommand.Parameters.Add("@ID", (liste_Messserien[y].ToString()));
                                                         dataadapter.SelectCommand.Parameters.Add("@SID", (Zeilen4[w]["ST_3103_SID"]));
-                                                        dataadapter.Fill(ds, B.name + k + "" + w);
-                                                        Zeilen9 = ds.Tables[B.name + k + "" + w].Rows;
+                                                        dataadapter.Fill(ds, B.name + k + "_" + w);
+                                                        Zeilen9 = ds.Tables[B.name + k + "_" + w].Rows;
                                                     }
                                                     //--------------------
                                                     if (Zeilen9 != null)
@@ -1360,9 +1359,9 @@ namespace BelvaTra
                                                                 xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                                                 xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                                                 xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                                                 xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                                                xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                                                 xml.xml += "</ss:Row>" + "\n\r";
                                                             }
                                                         }
@@ -1380,9 +1379,9 @@ namespace BelvaTra
                                                             xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                                             xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                                             xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                                             xml.xml += "</ss:Row>" + "\n\r";
                                                         } // Ende ELSE
                                                     else
@@ -1399,9 +1398,9 @@ namespace BelvaTra
                                                         xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                                         xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                                         xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                                         xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                                        xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                                         xml.xml += "</ss:Row>" + "\n\r";
                                                     }
                                                 }	// Ende IF (p > 0) ... es gibt welche aus der Prisma-Tabelle
@@ -1422,9 +1421,9 @@ namespace BelvaTra
                                                     xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                                     xml.xml += "</ss:Row>" + "\n\r";
 
                                                 }	// Ende -ELSE ----- IF (p > 0) ... es gibt welche aus der Prisma-Tabelle
@@ -1449,9 +1448,9 @@ namespace BelvaTra
                                     xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                     xml.xml += "</ss:Row>" + "\n\r";
                                 }
                                 else if (Zeilen4.Count == 0)
@@ -1468,9 +1467,9 @@ namespace BelvaTra
                                     xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                                     xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                                     xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                                    xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                                     xml.xml += "</ss:Row>" + "\n\r";
                                 }
                               }		// Ende FOR k = 0 TO Zeilen8.Count - 1
@@ -1491,9 +1490,9 @@ namespace BelvaTra
                             xml = fuelleXML_mit_Rowdaten_MEMO(xml, ds, "ST_4100", "Local control", k.ToString());
                             xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_7000", k.ToString(), 0);
                             xml = fuelleXML_mit_Rowdaten_mehrzeilig(xml, ds, "ST_5300", k.ToString(), 0);
-                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "" + w, 0);
+                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3000", k + "_" + w, 0);
                             xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_3100", k.ToString(), 0);
-                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "" + w, n);
+                            xml = fuelleXML_mit_Rowdaten(xml, ds, "ST_9000", k + "_" + w, n);
                             xml.xml += "</ss:Row>" + "\n\r";
                         }		//	Ende - ELSE IF (Zeilen8 != null)
 
@@ -1564,9 +1563,9 @@ namespace BelvaTra
                                     {
                                         xml.xml += "<ss:Row>" + "\n\r";
                                         if (sortierkriterium.Equals("ACTIVITY"))
-                                            xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\A_NR_" + liste_Messserien[0].ToString() + "\\" + (Zeilen[j]["ST_2511_FILENAME"]) + "\"><ss:Data ss:Type=\"String\">" + Zeilen[j]["ST_2511_FILENAME"] + "</ss:Data></ss:Cell>" + "\n\r";
+                                            xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\A_NR_" + liste_Messserien[0].ToString() + "\\" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "\"><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "</ss:Data></ss:Cell>" + "\n\r";
                                         else
-                                            xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\W_NR_" + liste_Messserien[0].ToString() + "\\" + (Zeilen[j]["ST_2511_FILENAME"]) + "\"><ss:Data ss:Type=\"String\">" + Zeilen[j]["ST_2511_FILENAME"] + "</ss:Data></ss:Cell>" + "\n\r";
+                                            xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\W_NR_" + liste_Messserien[0].ToString() + "\\" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "\"><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "</ss:Data></ss:Cell>" + "\n\r";
                                         xml.xml += "</ss:Row>" + "\n\r";
                                     }
                                 }
@@ -1577,9 +1576,9 @@ namespace BelvaTra
                                     {
                                         xml.xml += "<ss:Row>" + "\n\r";
                                         if (sortierkriterium.Equals("ACTIVITY"))
-                                        xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\A_NR_" + liste_Messserien[0].ToString() + "_" + liste_Messserien[liste_Messserien.Count - 1] + "\\" + (Zeilen[j]["ST_2511_FILENAME"]) + "\"><ss:Data ss:Type=\"String\">" + Zeilen[j]["ST_2511_FILENAME"] + "</ss:Data></ss:Cell>" + "\n\r";
+                                        xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\A_NR_" + liste_Messserien[0].ToString() + "_" + liste_Messserien[liste_Messserien.Count - 1] + "\\" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "\"><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "</ss:Data></ss:Cell>" + "\n\r";
                                         else
-                                        xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\W_NR_" + liste_Messserien[0].ToString() + "_" + liste_Messserien[liste_Messserien.Count - 1] + "\\" + (Zeilen[j]["ST_2511_FILENAME"]) + "\"><ss:Data ss:Type=\"String\">" + Zeilen[j]["ST_2511_FILENAME"] + "</ss:Data></ss:Cell>" + "\n\r";
+                                        xml.xml += "<ss:Cell ss:StyleID=\"s62\" ss:HRef=\"" + mStartuppath + "\\Export\\W_NR_" + liste_Messserien[0].ToString() + "_" + liste_Messserien[liste_Messserien.Count - 1] + "\\" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "\"><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(Zeilen[j]["ST_2511_FILENAME"].ToString()) + "</ss:Data></ss:Cell>" + "\n\r";
                                         xml.xml += "</ss:Row>" + "\n\r";
                                     }
                                 }
