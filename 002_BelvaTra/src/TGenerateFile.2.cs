@@ -58,11 +58,8 @@ namespace BelvaTra
                                     xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">";
                                         for (int j = 0; j < dataRows.Count; j++)
                                         {
-                                            // This raw value is not passed through
-                                            // replaceXMLSonderzeichen, so characters such as & or
-                                            // < in the data reach the XML unchanged.
                                             if (dataRows[j][columns[i]].ToString() != "")
-                                                xml_typ.xml += dataRows[j][columns[i]].ToString() + "&#10;&#10;";
+                                                xml_typ.xml += replaceXMLSonderzeichen(dataRows[j][columns[i]].ToString()) + "&#10;&#10;";
                                             else
                                                 xml_typ.xml += "&#10;&#10;"; 
 
@@ -90,10 +87,9 @@ namespace BelvaTra
                                 }
                                 else if (columns[i].DataType.ToString().Equals("System.DateTime"))
                                 {
-                                    // Only datentyp "DATE" gets date-only output. A datentyp that
-                                    // is set but is not "DATE" writes no cell at all, and that
-                                    // shifts all following columns.
-                                    if (feld.datentyp != null)
+                                    // Only datentyp "DATE" gets date-only output; any other
+                                    // datentyp keeps the time part like a field without one.
+                                    if ("DATE".Equals(feld.datentyp))
                                     {
                                         if (feld.datentyp.Equals("DATE"))
                                         {
@@ -118,7 +114,7 @@ namespace BelvaTra
                                     }
                                     else
                                     {
-                                        // When no datentyp is set, the time part is kept, for
+                                        // Without datentyp DATE, the time part is kept, for
                                         // example 2020/03/05 14:07:09. The "/" in the format is
                                         // the culture's date separator, so the output can differ
                                         // between cultures.
@@ -227,9 +223,7 @@ namespace BelvaTra
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            // The COUNTRY description is the only one here not
-                                            // passed through replaceXMLSonderzeichen.
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getStammbezeichnug("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString()) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "ISCO_08":

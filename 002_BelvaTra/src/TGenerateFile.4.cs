@@ -39,9 +39,9 @@ namespace BelvaTra
             {
                 uebersetzerliste = uebersetzer.ermittel_Liste(mSprache, 11100, mCon);
 
-                // SID and AID are concatenated without a separator into the sheet name, so
-                // different pairs can produce the same name.
-                xml_typ.xml += "<ss:Worksheet ss:Name=\"Samplelink" + SID + AID + "\">" + "\n" + "\r";
+                // SID and AID are joined with a separator into the sheet name, so different
+                // pairs give different names.
+                xml_typ.xml += "<ss:Worksheet ss:Name=\"Samplelink" + SID + "_" + AID + "\">" + "\n" + "\r";
                 xml_typ.xml += "<ss:Table ss:DefaultRowHeight=\"14.25\">" + "\n" + "\r";
                 // Header row: translator entries 1, 2, 3, 4, 10, 15, 16, 20, 40, 41, 50, 51, 61
                 // give thirteen captions, matching the thirteen cells built per data row below;
@@ -89,7 +89,7 @@ namespace BelvaTra
                         drwc[i]["ST_11110_MARKER"].ToString()))
                     {
                         mark1 = mark2;
-                        ausgabetext = getBezeichnungfromBasicDatatable(11110, drwc[i]["ST_11110_MARKER"].ToString());
+                        ausgabetext = replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(11110, drwc[i]["ST_11110_MARKER"].ToString()));
                         zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + ausgabetext + "</ss:Data></ss:Cell>";
                     }
                     else
@@ -107,13 +107,13 @@ namespace BelvaTra
                     if (PClass1 != (PClass2 = drwc[i]["ST_11120_PCLASS"].ToString()))
                     {
                         PClass1 = PClass2;
-                        ausgabetext1 = getBezeichnungfromBasicDatatable(11120, drwc[i]["ST_11120_PCLASS"].ToString());
+                        ausgabetext1 = replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(11120, drwc[i]["ST_11120_PCLASS"].ToString()));
                         zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + ausgabetext1 + "</ss:Data></ss:Cell>";
                     }
                     else
                         zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + ausgabetext1 + "</ss:Data></ss:Cell>";
                     /*------------------------------*/
-                    zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + drwc[i]["ST_11130_CAPTION"].ToString() + "</ss:Data></ss:Cell>";
+                    zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(drwc[i]["ST_11130_CAPTION"].ToString()) + "</ss:Data></ss:Cell>";
                     /*------------------------------*/
                     String P_SIZE_UNIT2;
                     // Size unit text comes from the dimension table, not the basic data table;
@@ -121,7 +121,7 @@ namespace BelvaTra
                     if (P_SIZE_UNIT1 != (P_SIZE_UNIT2 = drwc[i]["ST_11141_P_SIZE_UNIT"].ToString()))
                     {
                         P_SIZE_UNIT1 = P_SIZE_UNIT2;
-                        ausgabetext2 = getBezeichnungfromDimTable(11141, drwc[i]["ST_11141_P_SIZE_UNIT"].ToString());
+                        ausgabetext2 = replaceXMLSonderzeichen(getBezeichnungfromDimTable(11141, drwc[i]["ST_11141_P_SIZE_UNIT"].ToString()));
                         zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + ausgabetext2 + "</ss:Data></ss:Cell>";
                     }
                     else
@@ -136,7 +136,7 @@ namespace BelvaTra
                     if (VALUE_UNIT1 != (VALUE_UNIT2 = drwc[i]["ST_11151_VALUE_UNIT"].ToString()))
                     {
                         VALUE_UNIT1 = VALUE_UNIT2;
-                        ausgabetext3 = getBezeichnungfromDimTable(11151, drwc[i]["ST_11151_VALUE_UNIT"].ToString());
+                        ausgabetext3 = replaceXMLSonderzeichen(getBezeichnungfromDimTable(11151, drwc[i]["ST_11151_VALUE_UNIT"].ToString()));
                         zeilentext += "<ss:Cell><ss:Data ss:Type=\"String\">" + ausgabetext3 + "</ss:Data></ss:Cell>";
                     }
                     else
@@ -192,10 +192,10 @@ namespace BelvaTra
 		}
 		protected String tausche_LF(String text)
 		{
-			// Null passes through unchanged; line feeds become the numeric reference for a line
-			// break.
+			// Null passes through unchanged; the markup characters are escaped and line feeds
+			// become the numeric reference for a line break.
 			if(text!=null)
-		    		text=text.Replace("\n","&#10;");
+		    		text=replaceXMLSonderzeichen(text).Replace("\n","&#10;");
 			return text;
 		}
 
@@ -309,10 +309,12 @@ namespace BelvaTra
 		protected String replaceXMLSonderzeichen(String text)
 		{
 			// The ampersand must be replaced first, or the ampersands of the later references
-			// would be escaped again.
+			// would be escaped again. The quote is escaped too, so the text may stand in an
+			// attribute.
 			text=text.Replace("&","&#38;");
 			text=text.Replace("<","&#60;");
 			text=text.Replace(">","&#62;");
+			text=text.Replace("\"","&#34;");
 			return text;
 
 		}//replaceXMLSonderzeichen

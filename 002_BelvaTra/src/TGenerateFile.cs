@@ -119,7 +119,7 @@ namespace BelvaTra
 				{
 					for (int j = 0; j <= ((TTabellen)(a[i])).felder.Count - 1; j++)
 					{
-						if (((TFelder)((TTabellen)(a[i])).felder[j]).db_Fieldname.Equals(feldname))
+						if (feldname.Equals(((TFelder)((TTabellen)(a[i])).felder[j]).db_Fieldname))
 						return (TFelder)(((TTabellen)(a[i])).felder[j]);
 					}
 				}
@@ -156,6 +156,7 @@ namespace BelvaTra
 					da.SelectCommand.Parameters.Add("@Sprache", mSprache);
 				}
 				da.Fill(dt);
+				connect.Close();
 				if (dt.Rows.Count > 0)
 					if (dt.Rows[0][fieldtext].ToString().Equals("")) return "-";
 					else return dt.Rows[0][fieldtext].ToString();
@@ -186,6 +187,7 @@ namespace BelvaTra
 				da.SelectCommand.Parameters.Add("@Code", code);
 				da.SelectCommand.Parameters.Add("@Sprache", mSprache);
 				int datafillresult = da.Fill(dt);
+				connect.Close();
 				if (datafillresult > 0)
 					if (dt.Rows[0]["BD_DESCRIPTION"].ToString().Equals("")) return "";
 					else return dt.Rows[0]["BD_DESCRIPTION"].ToString();
@@ -216,6 +218,7 @@ namespace BelvaTra
 				da.SelectCommand.Parameters.Add("@Code", code);
 				da.SelectCommand.Parameters.Add("@Sprache", mSprache);
 				int datafillresult = da.Fill(dt);
+				connect.Close();
 				if (datafillresult > 0)
 					if (dt.Rows[0]["VDIM_DIM"].ToString().Equals("")) return "";
 					else return dt.Rows[0]["VDIM_DIM"].ToString();
@@ -306,7 +309,7 @@ namespace BelvaTra
 								if (tf.dim != null)
 								{
 									//Dimensionstextinhalt
-									xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+									xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(drc[zindex][dc[i]].ToString()) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 									xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + tf.dim + "</ss:Data></ss:Cell>" + '\n' + '\r';
 								}
 								else //Zeitinhalt
@@ -315,10 +318,11 @@ namespace BelvaTra
 										// A null date still produces an empty cell, so the row
 										// keeps its column count.
 										if (!(drc[zindex][dc[i]] is System.DBNull))
-											if (tf.datentyp != null)
+											if ("DATE".Equals(tf.datentyp))
 											{
 												// A configured data type of DATE drops the time
-												// part, for example 2014/03/07.
+												// part, for example 2014/03/07; any other type keeps
+												// it, as a field without one does.
 												if (tf.datentyp.Equals("DATE"))
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + ((DateTime)(drc[zindex][dc[i]])).ToString("yyyy/MM/dd") + "</ss:Data></ss:Cell>" + '\n' + '\r';
 											}
@@ -336,7 +340,7 @@ namespace BelvaTra
 											switch (tf.codetable)
 											{
 												case "DIMENS":
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getBezeichnungfromDimTable(tf.feld_nr, drc[zindex][dc[i]].ToString()) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getBezeichnungfromDimTable(tf.feld_nr, drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "BASICDATATABLE":
 													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
@@ -352,7 +356,7 @@ namespace BelvaTra
 													break;
 												case "ACTIVITY_CLASS":
 													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getStammbezeichnug("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", drc[zindex][dc[i]].ToString()) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "DEVICES_CLASS":
 													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
