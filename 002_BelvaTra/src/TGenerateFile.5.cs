@@ -96,8 +96,11 @@ namespace BelvaTra
             for (count = 0; count != drc.Count; count++)
             {
                 // Reset on every row so that a group value not listed in the switch leaves str
-                // empty, and that row is skipped entirely.
+                // empty, and that row is skipped entirely; enabled and the where clause are set
+                // only by the groups that need them.
                 str = "";
+                enabled = false;
+                wherestr = null;
                 // The two orders differ in the group ids they assign. Under ACTIVITY, group 5000
                 // gets id 4 with visibility 99 and group 5100 is included. Otherwise group 8000
                 // takes id 4 with visibility 99, group 5000 moves to id 7, and 5100 is not listed.
@@ -575,15 +578,15 @@ namespace BelvaTra
                                 }
                         }
                         datarow = data_stationentable.NewRow();
-                        // Continuation rows of a group get 13 + count under ACTIVITY and 12 +
-                        // count under the other order. For example, count 4 gives 17 or 16.
+                        // Continuation rows of a group get 13 + count under both orders, like the
+                        // first field of a group. For example, count 4 gives 17.
                         if (sortierkriterium.Equals("ACTIVITY"))
                         {
                             datarow[0] = 13 + count;
                         }
                         else
                         {
-                            datarow[0] = 12 + count;
+                            datarow[0] = 13 + count;
                         }
                         datarow[1] = drc[count]["FN_IDENTIFIER"].ToString();
                         datarow[2] = stat_type_id;

@@ -119,12 +119,13 @@ namespace BelvaTra {
                     }
 
 					// Rows come only from the ST_5000 query above; when no table named ST_5000 is
-					// registered, datasHeater stays null and this loop throws.
-					for (dima=0;dima<datasHeater.Count;dima++) 
+					// registered, datasHeater stays null and no line is written.
+					for (dima=0;datasHeater!=null && dima<datasHeater.Count;dima++) 
 					{
-								// The header is cleared per activity row, so after the loops it
-								// holds only the header lines built for the last activity row that
-								// produced data.
+								// The header is cleared per activity row and restored at its end when
+								// the row produced no line, so after the loops it holds only the header
+								// lines built for the last activity row that produced data.
+								string kopf=dpaar.csvkopf;
 								dpaar.csvkopf="";
 
 								for (i=0;i<listeTabellen.Count;i++) 
@@ -229,8 +230,8 @@ namespace BelvaTra {
 										dataadapter.SelectCommand.Parameters.Add ("@ID",liste_Messserien[j].ToString());
 										dataadapter.SelectCommand.Parameters.Add ("@SID",datas[z]["ST_3103_SID"]);
 										// All ST_3000 results for one activity accumulate in one
-										// table, so row z lines up with SID z only while every
-										// earlier query returned exactly one row.
+										// table, so the first row for this SID is the first one
+										// that this query added.
 										f=dataadapter.Fill(firebirdDataSet,((TTabellen)listeTabellen[i]).name+dima.ToString());
 										if (f>0) {
 											// Each CSV line starts with the series ID, then the
@@ -240,16 +241,15 @@ namespace BelvaTra {
 											dpaar.csvkopf=dpaar.csvkopf + "ID"+";";
 											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_5000","",dima);
 											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_2000",dima.ToString(),0);
-											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_3000",dima.ToString(),z);
-											// Lines end with "\n" followed by "\r", not the usual
-											// "\r\n".
-											dpaar.csv=dpaar.csv +"\n"+"\r";	
-											dpaar.csvkopf=dpaar.csvkopf +"\n"+"\r";
+											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_3000",dima.ToString(),firebirdDataSet.Tables["ST_3000"+dima.ToString()].Rows.Count-f);
+											dpaar.csv=dpaar.csv +"\r"+"\n";
+											dpaar.csvkopf=dpaar.csvkopf +"\r"+"\n";
 										}
 									}
 									}
 								}
 							}
+								if (dpaar.csvkopf=="") dpaar.csvkopf=kopf;
 					}
 					}
 				}
@@ -270,6 +270,8 @@ namespace BelvaTra {
 			FbCommand dataadapter2;
 			FbConnection fbcon= new FbConnection(mCon);
 			fbcon.Open();
+			// The connection is closed when all files are written or one of them fails.
+			try {
 			firebirdDataSet=new DataSet(); 
 			for(j=0;j<liste_Messserien.Count;j++) {
 										dataadapter = new FbDataAdapter();
@@ -301,19 +303,26 @@ namespace BelvaTra {
 											// arrays are written unchanged.
 											BinaryWriter w = new BinaryWriter(fs, System.Text.Encoding.UTF8);
 											// If the query returns several rows, their BLOBs are
-											// appended to the same file.
+											// appended to the same file; a null BLOB adds nothing.
+											// Reader and file are closed also when a write fails.
+											try {
 											while (r.Read())
 											{
 												byte[] byteBLOBData = r[0] as byte[];
-												w.Write(byteBLOBData);
+												if (byteBLOBData != null) w.Write(byteBLOBData);
 												w.Flush();
 											}
+											} finally {
 											r.Close();
 											w.Close();
+											}
 										}
 
 
 				}
+			} finally {
+			fbcon.Close();
+			}
 		}
 
 		/// <summary>
@@ -351,8 +360,9 @@ namespace BelvaTra {
 			TGenerateFile tme=this;
 
 			// Overwrites filename; sr is a field shared with saveNodeText, which writes the nodes
-			// into the open stream.
+			// into the open stream. The stream is closed also when writing fails.
 			sr = new StreamWriter(filename,false,System.Text.Encoding.UTF8);
+			try {
 			sr.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
 			sr.WriteLine("<CheckedNodes>");
 			sr.WriteLine("<Sortierkriterium>");
@@ -361,7 +371,9 @@ namespace BelvaTra {
 			// The root nodes themselves are not written, only their children and below.
 			foreach (RadTreeNode Node in tv.Nodes)  tme.saveNodeText(Node.Nodes);
 			sr.WriteLine("</CheckedNodes>");
+			} finally {
 			sr.Close();
+			}
 
 
 		}

@@ -38,10 +38,12 @@ namespace BelvaTra
                         
             try
             {
-                FbConnection connection1 = new FbConnection(con);
-                connection1.Open();
-                cm.Connection = connection1;
-                adapter.Fill(tbl);
+                using (FbConnection connection1 = new FbConnection(con))
+                {
+                    connection1.Open();
+                    cm.Connection = connection1;
+                    adapter.Fill(tbl);
+                }
             }
             catch (FbException ex)
             {
@@ -91,7 +93,8 @@ namespace BelvaTra
         {
             TUebersetzer a = this;
 
-                        this.tooltip = new ToolTip();
+           // The recursive calls run on this same instance, so all controls share one ToolTip.
+           if (this.tooltip == null) this.tooltip = new ToolTip();
            if (ctrl.Controls.Count == 0)
             {
                 // Tag must convert to an integer; a null Tag gives 0, non-numeric text throws and
