@@ -88,7 +88,7 @@ namespace BelvaTra
             if (parameter.Length>1)
             {
                 sprache = Convert.ToInt32(parameter[1]);
-                user = parameter[2];
+                if (parameter.Length > 2) user = parameter[2];
             }
            
             con = getconntection();
@@ -196,14 +196,17 @@ namespace BelvaTra
                     // Every file in the export folder is deleted first, so files from an earlier
                     // export of the same series do not stay mixed with the new ones. The folder
                     // used is the dialog's start folder, not the folder of the file name the user
-                    // picked.
-                    directory = new DirectoryInfo(SaveFileDialog.InitialDirectory);
-                    DirectoryInfo dir = directory;
-                    FileInfo[] files = dir.GetFiles();
-                    for (int filescount = 0; filescount != files.Count(); filescount++)
+                    // picked; without series no start folder was set and nothing is deleted.
+                    if (!string.IsNullOrEmpty(SaveFileDialog.InitialDirectory))
                     {
-                        fi = files[filescount];
-                        fi.Delete();
+                        directory = new DirectoryInfo(SaveFileDialog.InitialDirectory);
+                        DirectoryInfo dir = directory;
+                        FileInfo[] files = dir.GetFiles();
+                        for (int filescount = 0; filescount != files.Count(); filescount++)
+                        {
+                            fi = files[filescount];
+                            fi.Delete();
+                        }
                     }
 
                     // The schema plus XML text goes into the chosen file. writeDateien then writes
@@ -911,7 +914,9 @@ namespace BelvaTra
                     
 
                     // The XML is generated on a worker thread. The UI thread pumps messages until
-                    // it finishes, so the waiting bar keeps moving and Abort stays clickable.
+                    // it finishes, so the waiting bar keeps moving and Abort stays clickable. The
+                    // result is emptied first, so an aborted run shows and saves nothing.
+                    this.xml_typ = new TXML();
                     this.t = new System.Threading.Thread(new System.Threading.ThreadStart(this.threadproc));
                     t.Start();
 
@@ -926,11 +931,11 @@ namespace BelvaTra
                     this.richTextBox1.Text = this.xml_typ.shema + this.xml_typ.xml;                    
                     // Opens the save dialog straight away with the new result. The EventArgs are
                     // null because the handler does not read them.
-                    this.B_Save_Click(this, null);                    
+                    if (this.xml_typ.xml != null) this.B_Save_Click(this, null);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
                 // Runs on success and after any failure caught above, so the waiting panel never
                 // stays visible.
