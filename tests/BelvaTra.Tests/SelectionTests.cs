@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Telerik.WinControls.UI;
 using Xunit;
 
@@ -78,6 +79,15 @@ namespace BelvaTra.Tests
         internal static string TreeOfSelectionPage(MainForm form)
         {
             return FormRunner.Dump(Tree(ShowSelectionPage(form)).Nodes);
+        }
+
+        [Fact]
+        public void WorkerTreeGivesEveryFieldItsOwnId()
+        {
+            System.Data.DataTable tree = new TGenerateFile(Database.Con, Dir, 1).fuelle_Baum_Select("WORKER");
+
+            var ids = tree.Rows.Cast<System.Data.DataRow>().Select(row => row["id"]).ToList();
+            Assert.Equal(ids.Count, ids.Distinct().Count());
         }
 
         [Fact]
