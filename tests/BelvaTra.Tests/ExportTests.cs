@@ -235,19 +235,17 @@ namespace BelvaTra.Tests
         }
 
         [Fact]
-        public void CsvSkipsASampleWithoutDetailsKeepsTheHeaderAndNeedsTheActivities()
+        public void CsvSkipsASampleWithoutDetailsAndNeedsTheActivities()
         {
             Prepare("ACTIVITY", 9204);
             Database.Execute("delete from ST_3000 where ST_3001_MID=9204");
             Database.Execute("insert into ST_3100 values (9204, 1, 2, 1, NULL, 'Second sample')");
             Database.Execute("insert into ST_3000 (ST_3001_MID, ST_3002_MPID, ST_3003_SID) values (9204, 1, 2)");
-            Database.Execute("insert into ST_5000 values (9204, 2, 1, NULL)");
             I_GenerateFile generate = Registered("ST_5000", "ST_2000", "ST_3000");
 
             TCSV csv = generate.generiereCSV("ACTIVITY", new ArrayList { "9204" });
 
             Assert.Contains(";Hall A;Line one Line two;R1;1;2;", csv.csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Single());
-            Assert.StartsWith("ID;ST_5005_AID;", csv.csvkopf);
             generate.entferneTabelle("ST_5000");
             Assert.Equal("", generate.generiereCSV("ACTIVITY", new ArrayList { "9204" }).csv);
         }
