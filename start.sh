@@ -10,7 +10,7 @@ if [ ${#need[@]} -gt 0 ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
 fi
-002_BelvaTra/database/bralerio-db.sh
-dotnet build 002_BelvaTra/BelvaTra.csproj
-cd 002_BelvaTra/bin/Debug/net48
+BelvaTra/database/bralerio-db.sh
+dotnet build BelvaTra/BelvaTra.csproj
+cd BelvaTra/bin/Debug/net48
 MONO_IOMAP=all exec mono BelvaTra.exe "$@"

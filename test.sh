@@ -13,7 +13,7 @@ if [ ${#need[@]} -gt 0 ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
 fi
 
-002_BelvaTra/database/bralerio-db.sh
+BelvaTra/database/bralerio-db.sh
 
 export MONO_IOMAP=all
 xvfb-run -a dotnet test BelvaTra.slnx
