@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Data;
 using System.Windows.Forms;
 using FirebirdSql.Data.FirebirdClient;
@@ -13,7 +12,6 @@ using System.Diagnostics;
 
 namespace Ausgabe_Bralerio
 {
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     public partial class TSatz_fo : ISatz_fo
     {
         /// <summary>

@@ -16,7 +16,6 @@ namespace BelvaTra
     using Telerik.WinControls.UI;
     using FirebirdSql.Data.FirebirdClient;
 
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     internal partial class MainForm : System.Windows.Forms.Form
     {
         private Telerik.WinControls.UI.RadScrollablePanel radScrollablePanel1;

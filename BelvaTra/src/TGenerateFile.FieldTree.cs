@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
-
-#pragma warning disable CS0618
 
 namespace BelvaTra
 {

@@ -7,9 +7,7 @@ namespace BelvaTra
 	using System.Text;
 	using System.Xml;
 	using Telerik.WinControls.UI;
-	using System.Data.SqlClient;
 	using System.Collections;
-	using System.Runtime.InteropServices;
 
     public partial class TGenerateFile : I_GenerateFile
 	{

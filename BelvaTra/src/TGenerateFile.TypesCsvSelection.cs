@@ -64,7 +64,6 @@ namespace BelvaTra {
 
 
 	#region Sort interface
-	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	internal class TFelderComparer : IComparer
 	{
 		public int Compare(object obj1, object obj2)

@@ -2,14 +2,12 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.IO;
 using System.Data;
 using FirebirdSql.Data.FirebirdClient;
 
 namespace BelvaTra
 {
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public partial class TGenerateFile : I_GenerateFile
 	{
 		//	 Befehlszeilentrennzeichen in Commando CSV-File
