@@ -79,11 +79,7 @@ namespace Ausgabe_Bralerio
         {
             if (liste != null)
             {
-                int rows = 0;
-
-                rows = liste.Count - 1;
-
-                for (int a = 0; a <= rows; a++)
+                for (int a = 0; a <= liste.Count - 1; a++)
                 {
                     if (liste[a].ind == ind)
                     {

@@ -65,7 +65,6 @@ namespace Ausgabe_Bralerio
 
         public List<TListeUebersetzungen> ermittel_Liste(int sprache, int formular, string con)
         {
-            List<TListeUebersetzungen> result = default(List<TListeUebersetzungen>);
             FbDataAdapter dataAdapter;
             FbCommand command;
             FbConnection fBConnection;
@@ -116,7 +115,7 @@ namespace Ausgabe_Bralerio
                 );
                 // Returns null here, not an empty list. Only FbException is caught; other
                 // exceptions reach the caller.
-                return result;
+                return null;
             }
             rows = dataTable.Rows;
             for (int i = 0; i <= rows.Count - 1; i++)
@@ -143,8 +142,7 @@ namespace Ausgabe_Bralerio
                 }
                 liste.Add(tListeUebersetzungen);
             }
-            result = liste;
-            return result;
+            return liste;
         }
 
         public bool caption_setzen_rek(
@@ -192,8 +190,7 @@ namespace Ausgabe_Bralerio
                     );
                 }
             }
-            int num = ctrl.Controls.Count - 1;
-            for (int i = 0; i <= num; i++)
+            for (int i = 0; i <= ctrl.Controls.Count - 1; i++)
             {
                 try
                 {
@@ -250,7 +247,7 @@ namespace Ausgabe_Bralerio
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // Any failure for one child, such as a non-numeric Tag, shows this message,
                     // and the loop goes on with the next child.
@@ -263,7 +260,7 @@ namespace Ausgabe_Bralerio
                 }
             }
             // Always returns false.
-            return default(bool);
+            return false;
         }
 
         public TUebersetzer() { }

@@ -199,8 +199,7 @@ namespace BelvaTra
                     if (!string.IsNullOrEmpty(SaveFileDialog.InitialDirectory))
                     {
                         directory = new DirectoryInfo(SaveFileDialog.InitialDirectory);
-                        DirectoryInfo dir = directory;
-                        FileInfo[] files = dir.GetFiles();
+                        FileInfo[] files = directory.GetFiles();
                         for (int filescount = 0; filescount != files.Count(); filescount++)
                         {
                             fi = files[filescount];

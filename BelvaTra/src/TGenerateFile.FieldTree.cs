@@ -24,7 +24,6 @@ namespace BelvaTra
             string str = null;
             string text;
             string codetable = null;
-            string tabelle = null;
             string feld_name = null;
             string wherestr = null;
             bool enabled = false;

@@ -28,7 +28,6 @@ namespace BelvaTra
             object obj = findefeld("ST_0000", "ST_0001_MEASUREID");
             if (obj != null)
             {
-                TFelder f = (TFelder)obj;
                 DataRowCollection rows = ds.Tables["ST_0000"].Rows;
                 if (rows.Count > 0)
                     xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[0]["ST_0001_MEASUREID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
@@ -41,7 +40,6 @@ namespace BelvaTra
             obj = findefeld("ST_8000", "ST_8008_WID");
             if (obj != null)
             {
-                TFelder f = (TFelder)obj;
                 DataRowCollection rows = ds.Tables["ST_8000"].Rows;
                 // Here zaehler is parsed as a row index into the shared ST_8000 table, not as part
                 // of a table name. It must be a numeric string within the row count whenever the
@@ -58,7 +56,6 @@ namespace BelvaTra
                 obj = findefeld("ST_5000", "ST_5005_AID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     DataRowCollection rows = ds.Tables["ST_5000"].Rows;
                     if (rows.Count > 0)
                         xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + rows[Convert.ToInt32(zaehler)]["ST_5005_AID"].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
@@ -72,7 +69,6 @@ namespace BelvaTra
                 obj = findefeld("ST_5000", "ST_5005_AID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     // Outside ACTIVITY sorting, the activity rows come from a per-record table
                     // whose name is the base name followed by zaehler and zindex joined by "_".
                     // For example, zaehler "2" and zindex 1 give "ST_50002_1". Only the first row
@@ -92,7 +88,6 @@ namespace BelvaTra
                 obj = findefeld("ST_3000", "ST_3002_MPID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     // A missing per-record table yields an empty cell instead of skipping it, so
                     // the cell count still matches the header columns.
                     if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()] != null)
@@ -112,7 +107,6 @@ namespace BelvaTra
                 obj = findefeld("ST_3000", "ST_3003_SID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()] != null)
                     {
                         DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString()].Rows;
@@ -132,7 +126,6 @@ namespace BelvaTra
                 obj = findefeld("ST_3000", "ST_3002_MPID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     // Outside ACTIVITY sorting, the measuring point table name has one more level,
                     // zindex2. For example, "ST_3000" with "2", 1 and 0 gives "ST_30002_1_0".
                     if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)
@@ -152,7 +145,6 @@ namespace BelvaTra
                 obj = findefeld("ST_3000", "ST_3003_SID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     if (ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)
                     {
                         DataRowCollection rows = ds.Tables["ST_3000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()].Rows;
@@ -174,7 +166,6 @@ namespace BelvaTra
                 obj = findefeld("ST_9000", "ST_9004_VID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     if (ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString()] != null)
                     {
                         DataRowCollection rows = ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString()].Rows;
@@ -196,7 +187,6 @@ namespace BelvaTra
                 obj = findefeld("ST_9000", "ST_9004_VID");
                 if (obj != null)
                 {
-                    TFelder f = (TFelder)obj;
                     // Same naming as the measuring point table for this sorting, with zaehler,
                     // zindex and zindex2 appended.
                     if (ds.Tables["ST_9000" + zaehler + "_" + zindex.ToString() + "_" + zindex2.ToString()] != null)

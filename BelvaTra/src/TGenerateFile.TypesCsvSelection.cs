@@ -330,7 +330,6 @@ namespace BelvaTra {
 		/// </summary>
 		public RadTreeView populateTreeview (RadTreeView tv, String filename)
 		{
-			TGenerateFile tme=this;
 			RadTreeView t=null;
 
 			try
@@ -341,7 +340,7 @@ namespace BelvaTra {
 				tv.Nodes.Add(new RadTreeNode(doc.DocumentElement.Name));
 				RadTreeNode mapNode = tv.Nodes[0];
 
-				tme.addTreeNode(doc.DocumentElement, mapNode);
+				addTreeNode(doc.DocumentElement, mapNode);
 
 				tv.ExpandAll();
 				t=tv;
@@ -355,9 +354,6 @@ namespace BelvaTra {
 
 		public void exportToXmlCheckedNodes(RadTreeView tv, string sortierkriterium, string filename)
 		{
-			
-			TGenerateFile tme=this;
-
 			// Overwrites filename; sr is a field shared with saveNodeText, which writes the nodes
 			// into the open stream. The stream is closed also when writing fails.
 			sr = new StreamWriter(filename,false,System.Text.Encoding.UTF8);
@@ -368,7 +364,7 @@ namespace BelvaTra {
 			sr.WriteLine(sortierkriterium);
 			sr.WriteLine("</Sortierkriterium>");
 			// The root nodes themselves are not written, only their children and below.
-			foreach (RadTreeNode Node in tv.Nodes)  tme.saveNodeText(Node.Nodes);
+			foreach (RadTreeNode Node in tv.Nodes)  saveNodeText(Node.Nodes);
 			sr.WriteLine("</CheckedNodes>");
 			} finally {
 			sr.Close();
@@ -379,8 +375,7 @@ namespace BelvaTra {
 
 		public ArrayList sortiere_Felder ()
 		{
-			ArrayList la=null;
-			return la;
+			return null;
 		}
 
 		//setzt die sichtbaren Felder

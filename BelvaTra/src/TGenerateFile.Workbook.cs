@@ -30,7 +30,6 @@ namespace BelvaTra
             DataRowCollection Zeilen9 = null;
             DataRowCollection Zeilen30;
             TXML xml = new TXML();
-            string section;
             string id_feld;
             string xmlZelle = null;			    // die in der xml-File verwendete Zelle "<Cell .............  <Data ss:Type="String"...........</Data></Cell>"
 

@@ -91,8 +91,6 @@ namespace BelvaTra
         /// </summary>
         public bool caption_setzen_rek(Control ctrl, int formular, List<TUebersetzer> uebersetzerliste, List<TUebersetzer> uebersetzer_button)
         {
-            TUebersetzer a = this;
-
            // The recursive calls run on this same instance, so all controls share one ToolTip.
            if (this.tooltip == null) this.tooltip = new ToolTip();
            if (ctrl.Controls.Count == 0)
@@ -101,14 +99,14 @@ namespace BelvaTra
                 // is reported by the enclosing loop when this call is recursive.
                 if (ctrl is Button && Convert.ToInt32(((Button)ctrl).Tag) > 80000)
                 {
-                    ((Button)ctrl).Text = a.getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
-                    tooltip.SetToolTip((Button)ctrl, a.getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
+                    ((Button)ctrl).Text = getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
+                    tooltip.SetToolTip((Button)ctrl, getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
                 }
 
                 if (ctrl is Label && Convert.ToInt32(((Label)ctrl).Tag) > 80000)
                 {
-                    ((Label)ctrl).Text = a.getTextformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button);
-                    tooltip.SetToolTip((Label)ctrl, a.getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button));
+                    ((Label)ctrl).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button);
+                    tooltip.SetToolTip((Label)ctrl, getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button));
                 }
                 return false;
             }
@@ -119,13 +117,12 @@ namespace BelvaTra
                 {
                     if (ctrl.Controls[i] is Control)
                     {
-                        string k = ctrl.Controls[i].Name;
-                        a.caption_setzen_rek(ctrl.Controls[i], formular, uebersetzerliste, uebersetzer_button);
+                        caption_setzen_rek(ctrl.Controls[i], formular, uebersetzerliste, uebersetzer_button);
                     }
                     else if (ctrl.Controls[i] is Button && Convert.ToInt32(((Button)ctrl.Controls[i]).Tag) > 80000)
                     {
-                        ((Button)ctrl.Controls[i]).Text = a.getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
-                        tooltip.SetToolTip((Button)ctrl.Controls[i], a.getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
+                        ((Button)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
+                        tooltip.SetToolTip((Button)ctrl.Controls[i], getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
 
                     }
 
@@ -136,13 +133,13 @@ namespace BelvaTra
                         if (ctrl.Controls[i] is Label && Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) > 0)
                         {
                             if (ctrl.Controls[i] is Label && Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) > 80000)
-                                ((Label)ctrl.Controls[i]).Text = a.getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - 80000, uebersetzer_button);
+                                ((Label)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - 80000, uebersetzer_button);
                             else
                             {
-                                ((Label)ctrl.Controls[i]).Text = a.getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste);
+                                ((Label)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste);
                                 // The tooltip starts with the raw Tag, e.g. '305: ' followed by
                                 // the help text.
-                                tooltip.SetToolTip((Label)ctrl.Controls[i], Convert.ToString(((Label)ctrl.Controls[i]).Tag) + ": " + a.getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste));
+                                tooltip.SetToolTip((Label)ctrl.Controls[i], Convert.ToString(((Label)ctrl.Controls[i]).Tag) + ": " + getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste));
                             }                            
                         }
                     }
