@@ -78,7 +78,7 @@ namespace BelvaTra
             lfelder.name = this.getTextformUebersetzer(2, uebersetzerliste);
             lfelder.db_Fieldname = "";
             lfelder.codetable = "";
-            lfelder.visibility = 1;
+            lfelder.visibility = TTabellen.bearbeitbar;
             lfelder.enabled = true;
             lfelder.selected = false;
             lfelder.tabelle = "";
@@ -113,7 +113,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(93, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_0001_Measureid";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -129,7 +129,7 @@ namespace BelvaTra
                                 r_counter = 0;
                                 codetable = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -141,7 +141,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(23, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_2001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -166,7 +166,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(57, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5101_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -178,7 +178,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(42, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -192,7 +192,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(82, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4101_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -204,7 +204,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(33, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_7001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -216,7 +216,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(30, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5301_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -228,7 +228,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(22, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -240,7 +240,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(54, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3101_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -252,7 +252,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(116, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_9001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -272,7 +272,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(93, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_0001_Measureid";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -288,7 +288,7 @@ namespace BelvaTra
                                 r_counter = 0;
                                 codetable = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -300,7 +300,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(23, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_2001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -325,7 +325,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(42, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -339,7 +339,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(82, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4101_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -351,7 +351,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(31, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -363,7 +363,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(33, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_7001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -375,7 +375,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(30, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5301_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -387,7 +387,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(22, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -399,7 +399,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(54, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3101_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }
@@ -411,7 +411,7 @@ namespace BelvaTra
                                 feld_name = this.getTextformUebersetzer(116, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_9001_MID";
-                                visibility = 1;
+                                visibility = TTabellen.bearbeitbar;
                                 selected = true;
                                 break;
                             }

@@ -218,7 +218,7 @@ namespace BelvaTra
 		protected String setze_lerre_feld(TFelder feld)
 		{
 			String text = null;
-			if(feld.visibility==1)
+			if(feld.visibility==TTabellen.bearbeitbar)
 			{
 				if(feld.dim!=null)
 				{

@@ -236,8 +236,8 @@ namespace BelvaTra {
 											// Each CSV line starts with the series ID, then the
 											// activity, ST_2000 and ST_3000 columns in that order;
 											// the header mirrors it.
-											dpaar.csv=dpaar.csv + liste_Messserien[j].ToString()+";";
-											dpaar.csvkopf=dpaar.csvkopf + "ID"+";";
+											dpaar.csv=dpaar.csv + liste_Messserien[j].ToString()+ trennzeichen;
+											dpaar.csvkopf=dpaar.csvkopf + "ID"+ trennzeichen;
 											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_5000","",dima);
 											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_2000",dima.ToString(),0);
 											dpaar=fuelle_mit_Rowdaten(dpaar,firebirdDataSet,"ST_3000",dima.ToString(),firebirdDataSet.Tables["ST_3000"+dima.ToString()].Rows.Count-f);
@@ -396,7 +396,7 @@ namespace BelvaTra {
 				}
 					TFelder felder=(TFelder)tn.Value;
 				// Visibility 1 marks an optional field: it is unchecked and left editable.
-				if (felder.visibility==1) {
+				if (felder.visibility==TTabellen.bearbeitbar) {
 					    tn.Checked=false;
 						tn.Enabled=true;
 				}

@@ -226,7 +226,7 @@ namespace BelvaTra
                                     // Only visibility 1 and 3 reach the sheet. Any other value is
                                     // skipped here, and the row fillers must skip it the same way
                                     // or the cells shift against the headers.
-                                    if (f.visibility == 1 || f.visibility == 3)
+                                    if (f.visibility == TTabellen.bearbeitbar || f.visibility == TTabellen.nurAnzeige)
                                     {
                                         // A field with a dimension takes two columns, the value
                                         // and its "_DIM" unit. The second column is widened by
@@ -261,7 +261,7 @@ namespace BelvaTra
                                                     xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
-                                                    if (f.visibility == 1)
+                                                    if (f.visibility == TTabellen.bearbeitbar)
                                                     {
                                                         xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
                                                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">" + f.name + "_T" + "</ss:Data></ss:Cell>" + "\n\r";
@@ -926,7 +926,7 @@ namespace BelvaTra
                                 for (j = 0; j <= T.felder.Count - 1; j++)
                                 {
                                     TFelder f = (TFelder)T.felder[j];
-                                    if (f.visibility == 1 || f.visibility == 3)
+                                    if (f.visibility == TTabellen.bearbeitbar || f.visibility == TTabellen.nurAnzeige)
                                     {
                                         if (f.dim != null)
                                         {
@@ -953,7 +953,7 @@ namespace BelvaTra
                                                     xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
-                                                    if (f.visibility == 1)
+                                                    if (f.visibility == TTabellen.bearbeitbar)
                                                     {
                                                         xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
                                                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">" + f.name + "_T" + "</ss:Data></ss:Cell>" + "\n\r";

@@ -257,20 +257,20 @@ namespace BelvaTra
 					// Value and header are appended in the same step so the CSV header and data
 					// columns stay aligned. Line breaks inside values are turned into spaces so
 					// each record stays on one CSV line.
-					csv_typ.csv = csv_typ.csv + entferne_CR_LF(drc[zindex][dc[i]].ToString()) + ";";
-					csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()) + ";";
+					csv_typ.csv = csv_typ.csv + entferne_CR_LF(drc[zindex][dc[i]].ToString()) + trennzeichen;
+					csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()) + trennzeichen;
 					// Only BASICDATATABLE codes get an extra description column, named with the
 					// suffix "_Klartext"; other code tables export just the raw code in CSV.
 					if (tf.codetable.Equals("BASICDATATABLE"))
 					{
-						csv_typ.csv = csv_typ.csv + entferne_CR_LF(getBezeichnungfromBasicDatatable(tf.feld_nr, drc[zindex][dc[i]].ToString())) + ";";
-						csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()+"_Klartext") + ";";
+						csv_typ.csv = csv_typ.csv + entferne_CR_LF(getBezeichnungfromBasicDatatable(tf.feld_nr, drc[zindex][dc[i]].ToString())) + trennzeichen;
+						csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()+"_Klartext") + trennzeichen;
 					}
 				}
 				else
 				{
-					csv_typ.csv = csv_typ.csv + entferne_CR_LF(drc[zindex][dc[i]].ToString()) + ";";
-					csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()) + ";";
+					csv_typ.csv = csv_typ.csv + entferne_CR_LF(drc[zindex][dc[i]].ToString()) + trennzeichen;
+					csv_typ.csvkopf = csv_typ.csvkopf + setze_Unterstriche(dc[i].ToString()) + trennzeichen;
 				}
 			}
 			return csv_typ;
@@ -303,7 +303,7 @@ namespace BelvaTra
 							tf = (TFelder)temp;
 
 							//Einbeziehung Visibility 1 und 3
-							if (tf.visibility == 1 || tf.visibility == 3)
+							if (tf.visibility == TTabellen.bearbeitbar || tf.visibility == TTabellen.nurAnzeige)
 								if (tf.dim != null)
 								{
 									//Dimensionstextinhalt
@@ -341,39 +341,39 @@ namespace BelvaTra
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getBezeichnungfromDimTable(tf.feld_nr, drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "BASICDATATABLE":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(tf.feld_nr, drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ST_0800":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ST_0802_DID", "", "ST_0804_INTERN_NAME", "ST_0800", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "BAS_0550":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ACTIVITY_CLASS":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "DEVICES_CLASS":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("DEV_CODE", "DEV_LANG", "DEV_SHORT_TITEL", "DEVICES_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "COUNTRY":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ISCO_08":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("IS_CODE", "IS_LANG", "IS_TITEL", "ISCO_08", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "NACE2":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("NAC_CODECLASS", "NAC_LANG", "NAC_TITEL", "NACE2", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "RMM_CLASS":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												// VDE_CLASS always writes both code and description,
@@ -384,15 +384,15 @@ namespace BelvaTra
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("VDE_CODE", "VDE_LANG", "VDE_TITEL", "VDE_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "FILTER_CLASS":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("FIL_CODE_NR", "FIL_LANG", "FIL_TITEL", "FILTER_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "COLLECTION_MEDIA":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("CM_CODE", "CM_LANG", "CM_TITEL", "COLLECTION_MEDIA", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ANALYTICAL_CLASS":
-													if (tf.visibility == 1) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("AC_CODE", "AC_LANG", "AC_TITEL", "ANALYTICAL_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												// An unknown code table still writes two cells, the
