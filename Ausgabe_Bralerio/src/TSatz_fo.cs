@@ -75,7 +75,7 @@ namespace Ausgabe_Bralerio
         /// Linear search that returns the text of the first entry whose ind matches. A null list or
         /// no match gives "".
         /// </summary>
-        protected string getTextformUebersetzer(int ind, List<TListeUebersetzungen> liste)
+        protected string getTextfromUebersetzer(int ind, List<TListeUebersetzungen> liste)
         {
             if (liste != null)
             {
@@ -111,7 +111,7 @@ namespace Ausgabe_Bralerio
         /// Generic description lookup in any master table. Only the first matching row is used. An
         /// empty code, no row, or an empty text field all give "-".
         /// </summary>
-        protected string getStammbezeichnug(string fieldcode, string fieldsprache, string fieldtext, string table, string code)
+        protected string getStammbezeichnung(string fieldcode, string fieldsprache, string fieldtext, string table, string code)
         {
             if(code != "")
             {
@@ -484,16 +484,16 @@ namespace Ausgabe_Bralerio
             fo.Append("<fo:layout-master-set><fo:simple-page-master master-name=\"A4\" page-height=\"29.7cm\" page-width=\"21cm\" margin=\"2cm\">");
             fo.Append("<fo:region-body/></fo:simple-page-master></fo:layout-master-set>\n");
             fo.Append("<fo:page-sequence master-reference=\"A4\"><fo:flow flow-name=\"xsl-region-body\" font-family=\"Helvetica\" font-size=\"10pt\">\n");
-            fo.Append(foBlock(getTextformUebersetzer(1, uebersetzerliste) + " " + aMID, "font-size=\"16pt\" font-weight=\"bold\""));
+            fo.Append(foBlock(getTextfromUebersetzer(1, uebersetzerliste) + " " + aMID, "font-size=\"16pt\" font-weight=\"bold\""));
             fo.Append(foBlock(aUser, "space-after=\"12pt\""));
 
             fo.Append(foTabelleAnfang(2));
-            fo.Append(foZeile(getTextformUebersetzer(1, uebersetzerliste), werte[0] == "" ? "-" : werte[0]));
-            fo.Append(foZeile(getTextformUebersetzer(2, uebersetzerliste), getStammbezeichnug("UM_0501_IID", "", "UM_0502_INSTITUTE", "UM_0500_INSTITUTE", werte[1])));
-            fo.Append(foZeile(getTextformUebersetzer(4, uebersetzerliste), getStammbezeichnug("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", werte[2])));
-            fo.Append(foZeile(getTextformUebersetzer(5, uebersetzerliste), werte[3] == "" ? "-" : werte[3]));
-            fo.Append(foZeile(getTextformUebersetzer(10, uebersetzerliste), werte[4] == "" ? "-" : werte[4]));
-            fo.Append(foZeile(getTextformUebersetzer(91, uebersetzerliste), werte[5] == "" ? "-" : getBezeichnungfromBasicDatatable(9, Convert.ToInt32(werte[5]))));
+            fo.Append(foZeile(getTextfromUebersetzer(1, uebersetzerliste), werte[0] == "" ? "-" : werte[0]));
+            fo.Append(foZeile(getTextfromUebersetzer(2, uebersetzerliste), getStammbezeichnung("UM_0501_IID", "", "UM_0502_INSTITUTE", "UM_0500_INSTITUTE", werte[1])));
+            fo.Append(foZeile(getTextfromUebersetzer(4, uebersetzerliste), getStammbezeichnung("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", werte[2])));
+            fo.Append(foZeile(getTextfromUebersetzer(5, uebersetzerliste), werte[3] == "" ? "-" : werte[3]));
+            fo.Append(foZeile(getTextfromUebersetzer(10, uebersetzerliste), werte[4] == "" ? "-" : werte[4]));
+            fo.Append(foZeile(getTextfromUebersetzer(91, uebersetzerliste), werte[5] == "" ? "-" : getBezeichnungfromBasicDatatable(9, Convert.ToInt32(werte[5]))));
             fo.Append("</fo:table-body></fo:table>\n");
 
             DataRowCollection messwerte = lesen("Select * from ST_11100 where ST_11101_MID=? order by ST_11104_ISID,ST_11103_RSID", aMID).Rows;

@@ -39,7 +39,7 @@ namespace Ausgabe_Bralerio
         /// Linear search where the first matching ind wins. An unknown ind yields an empty string,
         /// so the control is left with blank text.
         /// </summary>
-        string getTextformUebersetzer(int ind, List<TListeUebersetzungen> liste)
+        string getTextfromUebersetzer(int ind, List<TListeUebersetzungen> liste)
         {
             for (int i = 0; i <= liste.Count - 1; i++)
             {
@@ -51,7 +51,7 @@ namespace Ausgabe_Bralerio
             return "";
         }
 
-        string getTooltipformUebersetzer(int ind, List<TListeUebersetzungen> liste)
+        string getTooltipfromUebersetzer(int ind, List<TListeUebersetzungen> liste)
         {
             for (int i = 0; i <= liste.Count - 1; i++)
             {
@@ -163,13 +163,13 @@ namespace Ausgabe_Bralerio
             {
                 if (ctrl is Button && Convert.ToInt32(((Button)ctrl).Tag) > 80000)
                 {
-                    ((Button)ctrl).Text = this.getTextformUebersetzer(
+                    ((Button)ctrl).Text = this.getTextfromUebersetzer(
                         Convert.ToInt32(((Button)ctrl).Tag) - 80000,
                         uebersetzer_button
                     );
                     this.tooltip.SetToolTip(
                         (Button)ctrl,
-                        this.getTooltipformUebersetzer(
+                        this.getTooltipfromUebersetzer(
                             Convert.ToInt32(((Button)ctrl).Tag) - 80000,
                             uebersetzer_button
                         )
@@ -177,13 +177,13 @@ namespace Ausgabe_Bralerio
                 }
                 if (ctrl is Label && Convert.ToInt32(((Label)ctrl).Tag) > 80000)
                 {
-                    ((Label)ctrl).Text = this.getTextformUebersetzer(
+                    ((Label)ctrl).Text = this.getTextfromUebersetzer(
                         Convert.ToInt32(((Label)ctrl).Tag) - 80000,
                         uebersetzer_button
                     );
                     this.tooltip.SetToolTip(
                         (Label)ctrl,
-                        this.getTooltipformUebersetzer(
+                        this.getTooltipfromUebersetzer(
                             Convert.ToInt32(((Label)ctrl).Tag) - 80000,
                             uebersetzer_button
                         )
@@ -220,14 +220,14 @@ namespace Ausgabe_Bralerio
                                 && Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) > 80000
                             )
                             {
-                                ((Label)ctrl.Controls[i]).Text = this.getTextformUebersetzer(
+                                ((Label)ctrl.Controls[i]).Text = this.getTextfromUebersetzer(
                                     Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - 80000,
                                     uebersetzer_button
                                 );
                             }
                             else
                             {
-                                ((Label)ctrl.Controls[i]).Text = this.getTextformUebersetzer(
+                                ((Label)ctrl.Controls[i]).Text = this.getTextfromUebersetzer(
                                     Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular,
                                     uebersetzerliste
                                 );
@@ -237,7 +237,7 @@ namespace Ausgabe_Bralerio
                                     (Label)ctrl.Controls[i],
                                     Convert.ToString(((Label)ctrl.Controls[i]).Tag)
                                         + ": "
-                                        + this.getTooltipformUebersetzer(
+                                        + this.getTooltipfromUebersetzer(
                                             Convert.ToInt32(((Label)ctrl.Controls[i]).Tag)
                                                 - formular,
                                             uebersetzerliste

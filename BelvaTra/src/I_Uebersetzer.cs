@@ -12,6 +12,6 @@ namespace BelvaTra {
 		/// Recursive over ctrl and its children; button texts come from the separate list.
 		/// </summary>
 		bool caption_setzen_rek(Control ctrl, int formular, List<TUebersetzer> uebersetzerliste, List<TUebersetzer> uebersetzer_button);
-		string getTextformUebersetzer(int ind,List<TUebersetzer> liste);
+		string getTextfromUebersetzer(int ind,List<TUebersetzer> liste);
 	}
 }

@@ -90,7 +90,7 @@ namespace BelvaTra
                 if (parameter.Length > 2) user = parameter[2];
             }
            
-            con = getconntection();
+            con = getConnection();
 
             DirectoryInfo AppDir = new DirectoryInfo(Application.StartupPath);
             try
@@ -300,7 +300,7 @@ namespace BelvaTra
                         // node under its first group. It is applied before the tree is rebuilt,
                         // because the tree's layout depends on it.
                         this.sortierkriterium = rd.Nodes[0].Nodes[0].FirstNode.Value.ToString();
-                        this.setzte_sortierkriterium(sortierkriterium);
+                        this.setze_sortierkriterium(sortierkriterium);
 
                         tree_select.DataSource = generateFile.fuelle_Baum_Select(this.sortierkriterium);
                         tree_select = generateFile.setzeIDFelder(tree_select.Nodes, tree_select, false);
@@ -399,7 +399,7 @@ namespace BelvaTra
         }
 
 
-        protected string getconntection()
+        protected string getConnection()
         {
             string dbPfad,hostname,constring,servertype;
             IInifile ini = new TIniFile();
@@ -470,7 +470,7 @@ namespace BelvaTra
             dataGridView1.Columns[0].Width = 100;
             dataGridView1.Columns[1].HeaderText = uebersetzerliste[1].text ;
             dataGridView1.Columns[1].Width = 300;
-            dataGridView1.Columns[2].HeaderText = uebersetzer.getTextformUebersetzer(10, uebersetzer.ermittel_Liste(1, 0, con));
+            dataGridView1.Columns[2].HeaderText = uebersetzer.getTextfromUebersetzer(10, uebersetzer.ermittel_Liste(1, 0, con));
             dataGridView1.Columns[2].Width = 250;
             dataGridView1.Columns[3].HeaderText = uebersetzerliste[3].text;
             dataGridView1.Columns[3].Width = 90;
@@ -495,7 +495,7 @@ namespace BelvaTra
             return text;
         }
 
-        protected void setzte_sortierkriterium(string sortierkriterium)
+        protected void setze_sortierkriterium(string sortierkriterium)
         {
             // The comparison ignores case. Any value other than "ACTIVITY", including an empty
             // one, switches to Worker.
@@ -513,24 +513,24 @@ namespace BelvaTra
 
         protected void Skalieren_allg(int h, int w)
         {
-            double aspektx, aspekty, screenheight, screenwitdh;
+            double aspektx, aspekty, screenheight, screenwidth;
             System.Drawing.SizeF resizeFactor;
 
-            screenwitdh = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size.Width;
+            screenwidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size.Width;
             screenheight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size.Height;
 
             // The form is only scaled down to fit the primary screen, never enlarged. For example,
             // a form 1200 wide on a screen 1024 wide gets a factor of about 0.853, while a height
             // of 700 on a screen 768 high keeps 1.
-            if ((screenheight != h) || (screenwitdh != w))
+            if ((screenheight != h) || (screenwidth != w))
             {
-                if (screenwitdh > w)
+                if (screenwidth > w)
                 {
                     aspektx = 1;
                 }
                 else
                 {
-                    aspektx = screenwitdh / w;
+                    aspektx = screenwidth / w;
 
                 }
                 if (screenheight > h)
@@ -720,7 +720,7 @@ namespace BelvaTra
                     pathApplication = AppDir.FullName;
                     ini.IniParser(AppDir.FullName + "\\bralerio.ini");
                     this.sortierkriterium = ini.getKey("Sortierkriterium");
-                    this.setzte_sortierkriterium(this.sortierkriterium);
+                    this.setze_sortierkriterium(this.sortierkriterium);
                     this.xmlexportfile = ini.getKey("XMLExportFile");                            
                     // An empty XMLExportFile means no selection was saved, so the default tree is
                     // built.
@@ -926,7 +926,7 @@ namespace BelvaTra
                     this.L_Filename.Text = "";
                     // The result shown and saved is the schema text followed directly by the XML
                     // text.
-                    this.richTextBox1.Text = this.xml_typ.shema + this.xml_typ.xml;                    
+                    this.richTextBox1.Text = this.xml_typ.schema + this.xml_typ.xml;                    
                     // Opens the save dialog straight away with the new result. The EventArgs are
                     // null because the handler does not read them.
                     if (this.xml_typ.xml != null) this.B_Save_Click(this, null);

@@ -70,12 +70,12 @@ namespace BelvaTra
             // The root caption is entry 2 of translation list 80000. The same list is loaded again
             // in most group cases, because the 4100 case replaces it with a different list.
             uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-            datarow[1] = this.getTextformUebersetzer(2, uebersetzerliste);
+            datarow[1] = this.getTextfromUebersetzer(2, uebersetzerliste);
             // A DBNull pid marks this row as the only top-level node.
             datarow[2] = System.DBNull.Value;
             TFelder lfelder;
             lfelder = new TFelder();
-            lfelder.name = this.getTextformUebersetzer(2, uebersetzerliste);
+            lfelder.name = this.getTextfromUebersetzer(2, uebersetzerliste);
             lfelder.db_Fieldname = "";
             lfelder.codetable = "";
             lfelder.visibility = TTabellen.bearbeitbar;
@@ -110,7 +110,7 @@ namespace BelvaTra
                                 stat_type_id = 1;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_0000";
-                                feld_name = this.getTextformUebersetzer(93, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(93, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_0001_Measureid";
                                 visibility = TTabellen.bearbeitbar;
@@ -125,7 +125,7 @@ namespace BelvaTra
                                 stat_type_id = 2;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_1000,BAS_1100";
-                                feld_name = this.getTextformUebersetzer(16, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(16, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
@@ -138,7 +138,7 @@ namespace BelvaTra
                                 stat_type_id = 3;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_2000";
-                                feld_name = this.getTextformUebersetzer(23, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(23, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_2001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -150,7 +150,7 @@ namespace BelvaTra
                                 stat_type_id = 4;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_5000";
-                                feld_name = this.getTextformUebersetzer(31, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(31, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5001_MID";
                                 selected = false;
@@ -163,7 +163,7 @@ namespace BelvaTra
                                 stat_type_id = 5;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_5100";
-                                feld_name = this.getTextformUebersetzer(57, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(57, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5101_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -175,7 +175,7 @@ namespace BelvaTra
                                 stat_type_id = 6;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_4000";
-                                feld_name = this.getTextformUebersetzer(42, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(42, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -189,7 +189,7 @@ namespace BelvaTra
                                 // of 80000.
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 4100, mCon);
                                 str = "ST_4100";
-                                feld_name = this.getTextformUebersetzer(82, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(82, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4101_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -201,7 +201,7 @@ namespace BelvaTra
                                 stat_type_id = 8;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_7000";
-                                feld_name = this.getTextformUebersetzer(33, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(33, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_7001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -213,7 +213,7 @@ namespace BelvaTra
                                 stat_type_id = 9;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_5300";
-                                feld_name = this.getTextformUebersetzer(30, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(30, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5301_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -225,7 +225,7 @@ namespace BelvaTra
                                 stat_type_id = 10;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_3000";
-                                feld_name = this.getTextformUebersetzer(22, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(22, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -237,7 +237,7 @@ namespace BelvaTra
                                 stat_type_id = 11;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_3100";
-                                feld_name = this.getTextformUebersetzer(54, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(54, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3101_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -249,7 +249,7 @@ namespace BelvaTra
                                 stat_type_id = 12;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_9000";
-                                feld_name = this.getTextformUebersetzer(116, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(116, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_9001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -269,7 +269,7 @@ namespace BelvaTra
                                 stat_type_id = 1;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_0000";
-                                feld_name = this.getTextformUebersetzer(93, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(93, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_0001_Measureid";
                                 visibility = TTabellen.bearbeitbar;
@@ -284,7 +284,7 @@ namespace BelvaTra
                                 stat_type_id = 2;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_1000,BAS_1100";
-                                feld_name = this.getTextformUebersetzer(16, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(16, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
@@ -297,7 +297,7 @@ namespace BelvaTra
                                 stat_type_id = 3;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_2000";
-                                feld_name = this.getTextformUebersetzer(23, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(23, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_2001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -309,7 +309,7 @@ namespace BelvaTra
                                 stat_type_id = 4;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_8000";
-                                feld_name = this.getTextformUebersetzer(25, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(25, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_8001_MID";
                                 selected = false;
@@ -322,7 +322,7 @@ namespace BelvaTra
                                 stat_type_id = 5;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_4000";
-                                feld_name = this.getTextformUebersetzer(42, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(42, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -336,7 +336,7 @@ namespace BelvaTra
                                 // of 80000.
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 4100, mCon);
                                 str = "ST_4100";
-                                feld_name = this.getTextformUebersetzer(82, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(82, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_4101_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -348,7 +348,7 @@ namespace BelvaTra
                                 stat_type_id = 7;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_5000";
-                                feld_name = this.getTextformUebersetzer(31, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(31, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -360,7 +360,7 @@ namespace BelvaTra
                                 stat_type_id = 8;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_7000";
-                                feld_name = this.getTextformUebersetzer(33, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(33, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_7001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -372,7 +372,7 @@ namespace BelvaTra
                                 stat_type_id = 9;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_5300";
-                                feld_name = this.getTextformUebersetzer(30, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(30, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_5301_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -384,7 +384,7 @@ namespace BelvaTra
                                 stat_type_id = 10;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_3000";
-                                feld_name = this.getTextformUebersetzer(22, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(22, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3001_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -396,7 +396,7 @@ namespace BelvaTra
                                 stat_type_id = 11;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_3100";
-                                feld_name = this.getTextformUebersetzer(54, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(54, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_3101_MID";
                                 visibility = TTabellen.bearbeitbar;
@@ -408,7 +408,7 @@ namespace BelvaTra
                                 stat_type_id = 12;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
                                 str = "ST_9000";
-                                feld_name = this.getTextformUebersetzer(116, uebersetzerliste);
+                                feld_name = this.getTextfromUebersetzer(116, uebersetzerliste);
                                 r_counter = 0;
                                 codetable = "ST_9001_MID";
                                 visibility = TTabellen.bearbeitbar;

@@ -193,8 +193,8 @@ namespace BelvaTra
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
                                             // The empty second argument means no language column
-                                            // is passed to getStammbezeichnug for this table.
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ST_0802_DID", "", "ST_0804_INTERN_NAME", "ST_0800", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            // is passed to getStammbezeichnung for this table.
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("ST_0802_DID", "", "ST_0804_INTERN_NAME", "ST_0800", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
                                             break;
 
@@ -202,42 +202,42 @@ namespace BelvaTra
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
                                             break;
                                         case "ACTIVITY_CLASS":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "DEVICES_CLASS":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("DEV_CODE", "DEV_LANG", "DEV_SHORT_TITEL", "DEVICES_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("DEV_CODE", "DEV_LANG", "DEV_SHORT_TITEL", "DEVICES_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "COUNTRY":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "ISCO_08":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("IS_CODE", "IS_LANG", "IS_TITEL", "ISCO_08", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("IS_CODE", "IS_LANG", "IS_TITEL", "ISCO_08", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "NACE2":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("NAC_CODECLASS", "NAC_LANG", "NAC_TITEL", "NACE2", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("NAC_CODECLASS", "NAC_LANG", "NAC_TITEL", "NACE2", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
                                         case "RMM_CLASS":
@@ -258,8 +258,8 @@ namespace BelvaTra
                                             xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">";
                                             for (int j = 0; j < dataRows.Count; j++)
                                             {
-                                                if (getStammbezeichnug("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString()) != "")
-                                                    xml_typ.xml += replaceXMLSonderzeichen(getStammbezeichnug("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString())) + "&#10;&#10;";
+                                                if (getStammbezeichnung("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString()) != "")
+                                                    xml_typ.xml += replaceXMLSonderzeichen(getStammbezeichnung("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString())) + "&#10;&#10;";
                                                 else
                                                     xml_typ.xml += "&#10;&#10;";
                                             }
@@ -270,7 +270,7 @@ namespace BelvaTra
                                             // VDE_CLASS writes the raw code cell whatever the
                                             // visibility, so it always takes two cells.
                                             xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("VDE_CODE", "VDE_LANG",
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("VDE_CODE", "VDE_LANG",
                                                 "VDE_TITEL", "VDE_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
 
@@ -291,9 +291,9 @@ namespace BelvaTra
                                             xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">";
                                             for (int j = 0; j < dataRows.Count; j++)
                                             {
-                                                if (getStammbezeichnug("FIL_CODE_NR", "FIL_LANG",
+                                                if (getStammbezeichnung("FIL_CODE_NR", "FIL_LANG",
                                             "FIL_TITEL", "FILTER_CLASS", dataRows[j][columns[i]].ToString()) != "")
-                                                    xml_typ.xml += replaceXMLSonderzeichen(getStammbezeichnug("FIL_CODE_NR", "FIL_LANG",
+                                                    xml_typ.xml += replaceXMLSonderzeichen(getStammbezeichnung("FIL_CODE_NR", "FIL_LANG",
                                                 "FIL_TITEL", "FILTER_CLASS", dataRows[j][columns[i]].ToString())) + "&#10;&#10;";
                                                 else
                                                     xml_typ.xml += "&#10;&#10;";
@@ -306,13 +306,13 @@ namespace BelvaTra
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("CM_CODE", "CM_LANG", "CM_TITEL", "COLLECTION_MEDIA", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("CM_CODE", "CM_LANG", "CM_TITEL", "COLLECTION_MEDIA", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
                                         case "ANALYTICAL_CLASS":
                                             if (feld.visibility == TTabellen.bearbeitbar)
                                                 xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString() + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
-                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("AC_CODE", "AC_LANG", "AC_TITEL", "ANALYTICAL_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                                            xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("AC_CODE", "AC_LANG", "AC_TITEL", "ANALYTICAL_CLASS", ds.Tables[tablename + zaehler].Rows[zindex][columns[i]].ToString())) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                                             break;
                                     
                                         // Unknown code tables write the values and then a second
@@ -359,13 +359,13 @@ namespace BelvaTra
                     TTabellen tabelle = get_TTabelle(a, tablename);
 
                     // Empty cells are built from every field of the configured table through
-                    // setze_lerre_feld, which is expected to apply the same visibility and
+                    // setze_leere_feld, which is expected to apply the same visibility and
                     // cell-count rules as the filled path.
                     if (tabelle.felder != null)
                     {
                         for (int i = 0; i < tabelle.felder.Count; i++)
                         {
-                            xml_typ.xml += setze_lerre_feld((TFelder)tabelle.felder[i]);
+                            xml_typ.xml += setze_leere_feld((TFelder)tabelle.felder[i]);
                         }
                     }
                 }
@@ -379,7 +379,7 @@ namespace BelvaTra
                 {
                     for (int i = 0; i < tabelle.felder.Count; i++)
                     {
-                        xml_typ.xml += setze_lerre_feld((TFelder)tabelle.felder[i]);
+                        xml_typ.xml += setze_leere_feld((TFelder)tabelle.felder[i]);
                     }
                 }
             }
@@ -469,7 +469,7 @@ namespace BelvaTra
                                                 else
                                                     mailtext += feld.name + "|";
 
-                                                vortext += replaceXMLSonderzeichen(getStammbezeichnug("RMM_CODE", "RMM_LANG",
+                                                vortext += replaceXMLSonderzeichen(getStammbezeichnung("RMM_CODE", "RMM_LANG",
                                                 "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString())) + "|";
                                                 break;
                                         }

@@ -45,19 +45,19 @@ namespace BelvaTra
                 // give thirteen captions, matching the thirteen cells built per data row below;
                 // adding a column needs both sides changed in the same order.
                 xml_typ.xml += "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(1, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(2, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(10, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(15, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(16, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(20, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(40, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(41, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(50, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(51, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(61, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(1, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(2, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(10, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(15, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(16, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(20, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(40, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(41, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(50, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(51, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(61, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
                 xml_typ.xml += "</ss:Row>" + "\n" + "\r";
 
                 DataRowCollection drwc = ds.Tables["ST_11100" + zaehler_tabellen].Rows;
@@ -183,7 +183,7 @@ namespace BelvaTra
             return xml_typ;
         }//fuelleXML_mit_Messwerten_pro_Sample_Link
 
-        protected String tausch_backslash_slash(String text)
+        protected String tausche_Slash_Unterstrich(String text)
 		{
 			// Replaces every '/' with '_'; backslashes are left untouched.
 			return text.Replace('/','_');
@@ -214,8 +214,8 @@ namespace BelvaTra
 			}//for
 			return aTtabelle;
 		}//get_TTabelle
-		/*Fuer die =LERRE() - Felder im Excel*/
-		protected String setze_lerre_feld(TFelder feld)
+		/*Fuer die leeren Felder im Excel*/
+		protected String setze_leere_feld(TFelder feld)
 		{
 			String text = null;
 			if(feld.visibility==TTabellen.bearbeitbar)
@@ -245,7 +245,7 @@ namespace BelvaTra
 			else
 				return text;
 			return text;
-		}//setze_lerre_feld
+		}//setze_leere_feld
 		protected void addTreeNode(XmlNode xmlNode, RadTreeNode treeNode)
 		{
 			if (xmlNode.HasChildNodes)

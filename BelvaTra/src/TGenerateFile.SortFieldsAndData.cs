@@ -238,26 +238,26 @@ namespace BelvaTra
 
             xml_typ.xml = xml_typ.xml + "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n" + "\r";
             // The header texts come from three translation lists, selected by 3100, 11000 and
-            // 11100. Each getTextformUebersetzer call reads the list loaded just before it, so the
+            // 11100. Each getTextfromUebersetzer call reads the list loaded just before it, so the
             // order of these calls matters.
             uebersetzerliste = uebersetzer.ermittel_Liste(mSprache, 3100, mCon);
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(1, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(5, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(1, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(5, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
             uebersetzerliste = uebersetzer.ermittel_Liste(mSprache, 11000, mCon);
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
             uebersetzerliste = uebersetzer.ermittel_Liste(mSprache, 11100, mCon);
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(10, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(15, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(16, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(20, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(40, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(41, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(50, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(51, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
-            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextformUebersetzer(61, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(3, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(4, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(10, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(15, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(16, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(20, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(40, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(41, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(50, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(51, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
+            xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + getTextfromUebersetzer(61, uebersetzerliste) + "</ss:Data></ss:Cell>" + "\n" + "\r";
 
             xml_typ.xml = xml_typ.xml + "</ss:Row>" + "\n" + "\r";
             // One DataSet and one adapter serve all series. Each series fills its own table, named

@@ -34,7 +34,7 @@ namespace BelvaTra {
 	internal const int nurAnzeige = 3;
 	}
 	public struct TXML {
-		internal string shema;
+		internal string schema;
 		internal string xml;
 	}
 	public struct TCSV {
@@ -44,7 +44,7 @@ namespace BelvaTra {
 	
 	
 	
-	#region interface dref file
+	#region interface I_GenerateFile
 	public interface I_GenerateFile {
 		ArrayList getFelder (string name);
 		void setTabelle (string name, ArrayList aliste, string idfeld_name, string wherestr);
@@ -266,7 +266,7 @@ namespace BelvaTra {
 			DataSet firebirdDataSet;
 			DataRowCollection datas;
 			FbDataAdapter dataadapter;
-			FbCommand dataadapter2;
+			FbCommand blobcommand;
 			FbConnection fbcon= new FbConnection(mCon);
 			fbcon.Open();
 			// The connection is closed when all files are written or one of them fails.
@@ -289,14 +289,14 @@ namespace BelvaTra {
 											//reading a field with mixed storage types not allowed by interbase.
 											//see http://tracker.firebirdsql.org/browse/DNET-646
 											//---------- Read BLOB from a database (Query) ------------
-											dataadapter2= new FbCommand();
-											dataadapter2.Connection=fbcon;
-											dataadapter2.Parameters.Clear();
-											dataadapter2.CommandText="Select ST_2590_BLOB from ST_2500 where ST_2501_MID=? and ST_2502_FILE_ID=? and ST_2503_FILEPOSITION=?";
-											dataadapter2.Parameters.Add("@mid",datas[i]["ST_2501_MID"].ToString());
-											dataadapter2.Parameters.Add("@fileid",datas[i]["ST_2502_FILE_ID"].ToString());
-											dataadapter2.Parameters.Add("@filepos",datas[i]["ST_2503_FILEPOSITION"].ToString());
-											FbDataReader r = dataadapter2.ExecuteReader();
+											blobcommand= new FbCommand();
+											blobcommand.Connection=fbcon;
+											blobcommand.Parameters.Clear();
+											blobcommand.CommandText="Select ST_2590_BLOB from ST_2500 where ST_2501_MID=? and ST_2502_FILE_ID=? and ST_2503_FILEPOSITION=?";
+											blobcommand.Parameters.Add("@mid",datas[i]["ST_2501_MID"].ToString());
+											blobcommand.Parameters.Add("@fileid",datas[i]["ST_2502_FILE_ID"].ToString());
+											blobcommand.Parameters.Add("@filepos",datas[i]["ST_2503_FILEPOSITION"].ToString());
+											FbDataReader r = blobcommand.ExecuteReader();
 											FileStream fs = new FileStream(path+"\\"+datas[i]["ST_2511_FILENAME"].ToString(), FileMode.Create, FileAccess.Write);
 											// The encoding affects only string writes; the byte
 											// arrays are written unchanged.

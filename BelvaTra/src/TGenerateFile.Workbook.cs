@@ -41,16 +41,16 @@ namespace BelvaTra
             // the key columns stay narrow.
             int breite_dim = 4;				    // Breite je Zeichen des Feldnamens fuer die Sortierfelder
 
-            // A null list returns an empty TXML with neither shema nor xml set. sortierkriterium
+            // A null list returns an empty TXML with neither schema nor xml set. sortierkriterium
             // must not be null, because Equals is called on it; any value other than "WORKER" or
             // "ACTIVITY" leaves only the style prologue plus the closing parts below.
             if (liste_Messserien != null)
             {
-                // The workbook prologue and style table go into shema and data rows into xml.
+                // The workbook prologue and style table go into schema and data rows into xml.
                 // Header cells pick "s" + (100 + table index + 1), so each source table's columns
                 // get their own header colour from s101 upward; s100 marks the sort-key columns,
                 // s62 the file links, and s69/s70 the orange title and header rows.
-                xml.shema =		"<?xml version=\"1.0\"?>\n\r" + 
+                xml.schema =		"<?xml version=\"1.0\"?>\n\r" + 
                                 "<?mso-application progid=\"Excel.Sheet\"?>\n\r" +
                                 "<ss:Workbook xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"\n\r" +
                                 "             xmlns:x=\"urn:schemas-microsoft-com:office:excel\">\n\r" +
@@ -144,7 +144,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -152,7 +152,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         // i is still 0 here, so this resolves to s100 like the other sort-key
                         // headers.
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i) + "\"><ss:Data ss:Type=\"String\">"
@@ -162,7 +162,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -170,7 +170,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
 
@@ -179,7 +179,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -189,7 +189,7 @@ namespace BelvaTra
                         TFelder f = (TFelder)o;
                         // The value id is sized with breite_char, unlike the other keys in this
                         // mode.
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -209,12 +209,12 @@ namespace BelvaTra
                                 // The memo tables get a single fixed-width column of 13 characters
                                 // (13 * 12 = 156), whatever their own fields are, because the MEMO
                                 // filler writes one cell for them.
-                                xml.shema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
+                                xml.schema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
                                 xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\">"
                                      + "<ss:Data ss:Type=\"String\">Second source</ss:Data></ss:Cell>" + "\n\r";
                                 break;
                             case "ST_4100":
-                                xml.shema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
+                                xml.schema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
                                 xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\">"
                                      + "<ss:Data ss:Type=\"String\">Local control</ss:Data></ss:Cell>" + "\n\r";
                                 break;
@@ -233,10 +233,10 @@ namespace BelvaTra
                                         // five characters for the suffix.
                                         if (f.dim != null)
                                         {
-                                            xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "</ss:Data></ss:Cell>" + "\n\r";
-                                            xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 5) * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + ((f.name.Length + 5) * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "_DIM</ss:Data></ss:Cell>" + "\n\r";
                                         }
@@ -252,18 +252,18 @@ namespace BelvaTra
                                             {
                                                 // DIMENS codes get no text column of their own.
                                                 case "DIMENS":
-                                                    xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                                    xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                                                     break;
 
                                                 default:									 // zu dem Code gibt es die Text-Tabelle---> "XY_T" vermerken in der XML-File
-                                                    xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                                    xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                                                     if (f.visibility == TTabellen.bearbeitbar)
                                                     {
-                                                        xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
+                                                        xml.schema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
                                                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">" + f.name + "_T" + "</ss:Data></ss:Cell>" + "\n\r";
                                                     }
                                                     break;
@@ -274,7 +274,7 @@ namespace BelvaTra
                                             //----------------------------------
                                             // im XSD ist diesem Feld keine Tabelle zugeordnet ( "" )
                                             //-----------------------------------
-                                            xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "</ss:Data></ss:Cell>" + "\n\r";
 
@@ -287,11 +287,11 @@ namespace BelvaTra
                         }											// Ende: switch (T.name)
                     }												// Ende: for alle Tabellen
                     // The header row is closed only after all tables have been scanned, because
-                    // xmlZelle collects the cells while shema collects the matching Column widths.
+                    // xmlZelle collects the cells while schema collects the matching Column widths.
                     // Both must stay in the same order.
-                    xml.shema += "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n\r";
-                    xml.shema += xmlZelle;
-                    xml.shema += "</ss:Row>" + "\n\r";
+                    xml.schema += "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n\r";
+                    xml.schema += xmlZelle;
+                    xml.schema += "</ss:Row>" + "\n\r";
 
                     // Loop = eine Messung
                     //------------------
@@ -865,7 +865,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -873,7 +873,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -881,7 +881,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
 
@@ -890,7 +890,7 @@ namespace BelvaTra
                     if (o != null)
                     {
                         TFelder f = (TFelder)o;
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -900,7 +900,7 @@ namespace BelvaTra
                         TFelder f = (TFelder)o;
                         // The value id uses breite_dim here, whereas the worker layout uses
                         // breite_char.
-                        xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
+                        xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_dim) + "\"/>";
                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100) + "\"><ss:Data ss:Type=\"String\">"
                              + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                     }
@@ -914,11 +914,11 @@ namespace BelvaTra
                             // spezielle Felder
                             //-----------------
                             case "ST_5100":
-                                xml.shema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
+                                xml.schema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
                                 xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">Second source</ss:Data></ss:Cell>" + "\n\r";
                                 break;
                             case "ST_4100":
-                                xml.shema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
+                                xml.schema += "<ss:Column ss:Width=\"" + (13 * breite_char) + "\"/>";
                                 xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">Local control</ss:Data></ss:Cell>" + "\n\r";
                                 break;
 
@@ -930,12 +930,12 @@ namespace BelvaTra
                                     {
                                         if (f.dim != null)
                                         {
-                                            xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                                             // The "_DIM" column is four characters wider here, one
                                             // less than in the worker layout.
-                                            xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 4) * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + ((f.name.Length + 4) * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "_DIM</ss:Data></ss:Cell>" + "\n\r";
                                         }
@@ -944,18 +944,18 @@ namespace BelvaTra
                                             switch (f.codetable)
                                             {
                                                 case "DIMENS":
-                                                    xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                                    xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                                                     break;
 
                                                 default:									 // zu dem Code gibt es die Text-Tabelle---> "XY_T" vermerken in der XML-File
-                                                    xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                                    xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                                     xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                          + f.name + "</ss:Data></ss:Cell>" + "\n\r";
                                                     if (f.visibility == TTabellen.bearbeitbar)
                                                     {
-                                                        xml.shema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
+                                                        xml.schema += "<ss:Column ss:Width=\"" + ((f.name.Length + 2) * breite_char) + "\"/>";
                                                         xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">" + f.name + "_T" + "</ss:Data></ss:Cell>" + "\n\r";
                                                     }
                                                     break;
@@ -966,7 +966,7 @@ namespace BelvaTra
                                             //----------------------------------
                                             // im XSD ist diesem Feld keine Tabelle zugeordnet ( "" )
                                             //-----------------------------------
-                                            xml.shema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
+                                            xml.schema += "<ss:Column ss:Width=\"" + (f.name.Length * breite_char) + "\"/>";
                                             xmlZelle += "<ss:Cell ss:StyleID=\"s" + (100 + i + 1) + "\"><ss:Data ss:Type=\"String\">"
                                                  + f.name + "</ss:Data></ss:Cell>" + "\n\r";
 
@@ -978,9 +978,9 @@ namespace BelvaTra
                                 break;
                         }											// Ende: switch (T.name)
                     }												// Ende: for alle Tabellen
-                    xml.shema += "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n\r";
-                    xml.shema += xmlZelle;
-                    xml.shema += "</ss:Row>" + "\n\r";
+                    xml.schema += "<ss:Row ss:AutoFitHeight=\"1\" ss:StyleID=\"s70\">" + "\n\r";
+                    xml.schema += xmlZelle;
+                    xml.schema += "</ss:Row>" + "\n\r";
 
                     // Loop = eine Messung
                     //------------------
@@ -1498,9 +1498,9 @@ namespace BelvaTra
                     }			// Ende  for jede einzelne Messung
                 }			// Ende if (sortierkriterium.Equals("ACTIVITY"))
 
-                // shema is always set once the list is non-null, so the closing parts are always
+                // schema is always set once the list is non-null, so the closing parts are always
                 // appended.
-                if (xml.shema != null)
+                if (xml.schema != null)
                 {
                     // The freeze settings split after the header row (SplitHorizontal 1) and after
                     // as many columns as sortierfelder, so the key columns and the header stay
@@ -1586,7 +1586,7 @@ namespace BelvaTra
 
 
                     // Closes the "Files" sheet and the workbook. The result is complete only once
-                    // shema and xml are written out together.
+                    // schema and xml are written out together.
                     xml.xml += "</ss:Table>" + "\n\r" +
                                "</ss:Worksheet>" + "\n\r" +
                                "</ss:Workbook>" + "\n\r";

@@ -31,7 +31,7 @@ namespace BelvaTra
 		/// Returns the text of the first entry whose ind matches, and an empty string when the list
 		/// is null or holds no match.
 		/// </summary>
-		protected string getTextformUebersetzer(int ind, List<TUebersetzer> liste)
+		protected string getTextfromUebersetzer(int ind, List<TUebersetzer> liste)
 		{
 			if (liste != null)
 			{
@@ -130,7 +130,7 @@ namespace BelvaTra
 		/// table has no language column, so it is filtered by code only; otherwise the user's
 		/// language mSprache is added. An empty code, a missing row or an empty text all give "-".
 		/// </summary>
-		protected string getStammbezeichnug(string fieldcode,string fieldsprache,string fieldtext,string table, string code)
+		protected string getStammbezeichnung(string fieldcode,string fieldsprache,string fieldtext,string table, string code)
 		{
 			if (code != "")
 			{
@@ -346,54 +346,54 @@ namespace BelvaTra
 													break;
 												case "ST_0800":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ST_0802_DID", "", "ST_0804_INTERN_NAME", "ST_0800", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("ST_0802_DID", "", "ST_0804_INTERN_NAME", "ST_0800", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "BAS_0550":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("BAS_0551_STID", "", "BAS_0555_ABBREV", "BAS_0550", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ACTIVITY_CLASS":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("ACT_CODE", "ACT_LANG", "ACT_TITEL", "ACTIVITY_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "DEVICES_CLASS":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("DEV_CODE", "DEV_LANG", "DEV_SHORT_TITEL", "DEVICES_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("DEV_CODE", "DEV_LANG", "DEV_SHORT_TITEL", "DEVICES_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "COUNTRY":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("C_NUMBER", "C_LANG", "C_NAME", "COUNTRY", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ISCO_08":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("IS_CODE", "IS_LANG", "IS_TITEL", "ISCO_08", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("IS_CODE", "IS_LANG", "IS_TITEL", "ISCO_08", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "NACE2":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("NAC_CODECLASS", "NAC_LANG", "NAC_TITEL", "NACE2", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("NAC_CODECLASS", "NAC_LANG", "NAC_TITEL", "NACE2", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "RMM_CLASS":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("RMM_CODE", "RMM_LANG", "RMM_TITEL", "RMM_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												// VDE_CLASS always writes both code and description,
 												// whatever its visibility, because its descriptions
 												// live in a separate view.
 												case "VDE_CLASS":
 													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("VDE_CODE", "VDE_LANG", "VDE_TITEL", "VDE_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("VDE_CODE", "VDE_LANG", "VDE_TITEL", "VDE_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "FILTER_CLASS":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("FIL_CODE_NR", "FIL_LANG", "FIL_TITEL", "FILTER_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("FIL_CODE_NR", "FIL_LANG", "FIL_TITEL", "FILTER_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "COLLECTION_MEDIA":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("CM_CODE", "CM_LANG", "CM_TITEL", "COLLECTION_MEDIA", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("CM_CODE", "CM_LANG", "CM_TITEL", "COLLECTION_MEDIA", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												case "ANALYTICAL_CLASS":
 													if (tf.visibility == TTabellen.bearbeitbar) xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + drc[zindex][dc[i]].ToString() + "</ss:Data></ss:Cell>" + '\n' + '\r';
-													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnug("AC_CODE", "AC_LANG", "AC_TITEL", "ANALYTICAL_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
+													xml_typ.xml = xml_typ.xml + "<ss:Cell><ss:Data ss:Type=\"String\">" + replaceXMLSonderzeichen(getStammbezeichnung("AC_CODE", "AC_LANG", "AC_TITEL", "ANALYTICAL_CLASS", drc[zindex][dc[i]].ToString())) + "</ss:Data></ss:Cell>" + '\n' + '\r';
 													break;
 												// An unknown code table still writes two cells, the
 												// value and a cell holding an apostrophe, so it
@@ -418,7 +418,7 @@ namespace BelvaTra
 					{
 						for (int i = 0; i <= tt.felder.Count - 1; i++)
 						{
-							xml_typ.xml = xml_typ.xml + setze_lerre_feld((TFelder)tt.felder[i]);
+							xml_typ.xml = xml_typ.xml + setze_leere_feld((TFelder)tt.felder[i]);
 						}
 					}
 				}
@@ -430,7 +430,7 @@ namespace BelvaTra
 				{
 					for (int i = 0; i <= tt.felder.Count - 1; i++)
 					{
-						xml_typ.xml = xml_typ.xml + setze_lerre_feld((TFelder)tt.felder[i]);
+						xml_typ.xml = xml_typ.xml + setze_leere_feld((TFelder)tt.felder[i]);
 					}
 				}
 			}

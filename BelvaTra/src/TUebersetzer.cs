@@ -76,7 +76,7 @@ namespace BelvaTra
             return uebersetzerliste;
        }
 
-        private string getTooltipformUebersetzer(int ind, List<TUebersetzer> liste)
+        private string getTooltipfromUebersetzer(int ind, List<TUebersetzer> liste)
         {
             for (int i = 0; i <= liste.Count - 1; i++)
             {
@@ -99,14 +99,14 @@ namespace BelvaTra
                 // is reported by the enclosing loop when this call is recursive.
                 if (ctrl is Button && Convert.ToInt32(((Button)ctrl).Tag) > 80000)
                 {
-                    ((Button)ctrl).Text = getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
-                    tooltip.SetToolTip((Button)ctrl, getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
+                    ((Button)ctrl).Text = getTextfromUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
+                    tooltip.SetToolTip((Button)ctrl, getTooltipfromUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
                 }
 
                 if (ctrl is Label && Convert.ToInt32(((Label)ctrl).Tag) > 80000)
                 {
-                    ((Label)ctrl).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button);
-                    tooltip.SetToolTip((Label)ctrl, getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button));
+                    ((Label)ctrl).Text = getTextfromUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button);
+                    tooltip.SetToolTip((Label)ctrl, getTooltipfromUebersetzer(Convert.ToInt32(((Label)ctrl).Tag) - 80000, uebersetzer_button));
                 }
                 return false;
             }
@@ -121,8 +121,8 @@ namespace BelvaTra
                     }
                     else if (ctrl.Controls[i] is Button && Convert.ToInt32(((Button)ctrl.Controls[i]).Tag) > 80000)
                     {
-                        ((Button)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
-                        tooltip.SetToolTip((Button)ctrl.Controls[i], getTooltipformUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
+                        ((Button)ctrl.Controls[i]).Text = getTextfromUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button);
+                        tooltip.SetToolTip((Button)ctrl.Controls[i], getTooltipfromUebersetzer(Convert.ToInt32(((Button)ctrl).Tag) - 80000, uebersetzer_button));
 
                     }
 
@@ -133,13 +133,13 @@ namespace BelvaTra
                         if (ctrl.Controls[i] is Label && Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) > 0)
                         {
                             if (ctrl.Controls[i] is Label && Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) > 80000)
-                                ((Label)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - 80000, uebersetzer_button);
+                                ((Label)ctrl.Controls[i]).Text = getTextfromUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - 80000, uebersetzer_button);
                             else
                             {
-                                ((Label)ctrl.Controls[i]).Text = getTextformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste);
+                                ((Label)ctrl.Controls[i]).Text = getTextfromUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste);
                                 // The tooltip starts with the raw Tag, e.g. '305: ' followed by
                                 // the help text.
-                                tooltip.SetToolTip((Label)ctrl.Controls[i], Convert.ToString(((Label)ctrl.Controls[i]).Tag) + ": " + getTooltipformUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste));
+                                tooltip.SetToolTip((Label)ctrl.Controls[i], Convert.ToString(((Label)ctrl.Controls[i]).Tag) + ": " + getTooltipfromUebersetzer(Convert.ToInt32(((Label)ctrl.Controls[i]).Tag) - formular, uebersetzerliste));
                             }                            
                         }
                     }
@@ -159,7 +159,7 @@ namespace BelvaTra
         /// First match wins; an absent ind yields an empty string, so the control's caption is
         /// blanked.
         /// </summary>
-        public string getTextformUebersetzer(int ind, List<TUebersetzer> liste)
+        public string getTextfromUebersetzer(int ind, List<TUebersetzer> liste)
         {
 
             for (int i = 0; i <= liste.Count - 1; i++)
