@@ -356,7 +356,7 @@ namespace BelvaTra
                 else //wenn die Tabelle leer zurückkommt muss die cell leer erzeugt werden
                 {
                     //sichtbare Spalten werden in eine Cell gelesen
-                    TTabellen tabelle = get_TTabelle(a, tablename);
+                    TTabellen tabelle = get_TTabelle(listeTabellen, tablename);
 
                     // Empty cells are built from every field of the configured table through
                     // setze_leere_feld, which is expected to apply the same visibility and
@@ -373,7 +373,7 @@ namespace BelvaTra
             else //wenn die Tabelle leer zurückkommt muss die cell leer erzeugt werden
             {
                 //sichtbare Spalten werden in eine Cell gelesen
-                TTabellen tabelle = get_TTabelle(a, tablename);
+                TTabellen tabelle = get_TTabelle(listeTabellen, tablename);
 
                 if (tabelle.felder != null)
                 {
@@ -502,9 +502,9 @@ namespace BelvaTra
             {
                 // When the table is missing, one empty cell is written for each entry in a with a
                 // matching name, which is normally exactly one.
-                for (int j = 0; j < a.Count; j++)
+                for (int j = 0; j < listeTabellen.Count; j++)
                 {
-                    TTabellen tabelle = (TTabellen)a[j];
+                    TTabellen tabelle = (TTabellen)listeTabellen[j];
                     if (tabelle.name.Equals(tablename))
                         xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\"></ss:Data></ss:Cell>" + "\n" + "\r";
                 }

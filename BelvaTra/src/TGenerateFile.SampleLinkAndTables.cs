@@ -204,11 +204,11 @@ namespace BelvaTra
             TTabellen aTtabelle = default(TTabellen);
 			for (i=0;i<=liste_Tabellen.Count-1;i++)
 			{
-				// The loop bound comes from liste_Tabellen but the elements are read from field a,
-				// so the two must be the same list.
-				if(((TTabellen)a[i]).name.Equals(tabelle))
+				// The loop bound comes from liste_Tabellen but the elements are read from the field
+				// listeTabellen, so the two must be the same list.
+				if(((TTabellen)listeTabellen[i]).name.Equals(tabelle))
 				{
-					aTtabelle=(TTabellen)a[i];
+					aTtabelle=(TTabellen)listeTabellen[i];
 					break;
 				}
 			}//for
@@ -318,7 +318,7 @@ namespace BelvaTra
 		}//replaceXMLSonderzeichen
 		public TGenerateFile(String acon,String aStartuppath,int asprache)
 		{
-			a = new System.Collections.ArrayList();
+			listeTabellen = new System.Collections.ArrayList();
 			mCon=acon;
 			mSprache=asprache;
 			mStartuppath=aStartuppath;
@@ -329,12 +329,12 @@ namespace BelvaTra
         {
             int i;
             ArrayList liste = null;
-            for (i = 0; i <= a.Count - 1; i++)
+            for (i = 0; i <= listeTabellen.Count - 1; i++)
             {
                 // No break: if several tables share the name, the last one's fields are returned;
                 // null when none match.
-                if (((TTabellen)a[i]).name.Equals(name))
-                    liste = ((TTabellen)a[i]).felder;
+                if (((TTabellen)listeTabellen[i]).name.Equals(name))
+                    liste = ((TTabellen)listeTabellen[i]).felder;
             }//for
             return liste;
         }//getFelder
@@ -352,17 +352,17 @@ namespace BelvaTra
             tabellen.idfeld_name = idfeld_name;
             tabellen.wherestr = wherestr;
             // Duplicate names are not checked; entferneTabelle removes only the first match.
-            a.Add(tabellen);
+            listeTabellen.Add(tabellen);
         }//setTabelle
 
         public void entferneTabelle(String name)
         {
             int i;
-            for (i = 0; i <= a.Count - 1; i++)
+            for (i = 0; i <= listeTabellen.Count - 1; i++)
             {
-                if (((TTabellen)a[i]).name.Equals(name))
+                if (((TTabellen)listeTabellen[i]).name.Equals(name))
                 {
-                    a.RemoveAt(i);
+                    listeTabellen.RemoveAt(i);
                     break;
                 }
             }//for

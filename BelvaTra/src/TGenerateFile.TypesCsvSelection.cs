@@ -79,11 +79,6 @@ namespace BelvaTra {
 		
 	public partial class TGenerateFile : I_GenerateFile{
 
-		private System.Collections.ArrayList listeTabellen {
-			get { return a; }
-			set { a = value;}
-		}
-
 		public TCSV generiereCSV(string sortierkriterium, ArrayList liste_Messserien) {
 			string query, idfeld;
  			int dima, i,j,z,f;

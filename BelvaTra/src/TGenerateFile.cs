@@ -24,7 +24,7 @@ namespace BelvaTra
 		List<TUebersetzer> uebersetzerliste;
 		StreamWriter sr;
 		int sortierfelder;
-		ArrayList a = new ArrayList();
+		ArrayList listeTabellen = new ArrayList();
 
 
 		/// <summary>
@@ -88,8 +88,8 @@ namespace BelvaTra
 		{
 			int anzahl = 0;
 
-			for (int i = 0; i <= a.Count - 1; i++)
-				if (((TTabellen)(a[i])).name.Equals(tabelle)) anzahl = ((TTabellen)(a[i])).felder.Count;
+			for (int i = 0; i <= listeTabellen.Count - 1; i++)
+				if (((TTabellen)(listeTabellen[i])).name.Equals(tabelle)) anzahl = ((TTabellen)(listeTabellen[i])).felder.Count;
 
 			return anzahl;
 		}
@@ -111,14 +111,14 @@ namespace BelvaTra
 		/// </summary>
 		protected object findefeld(string tablename,string feldname)
 		{
-			for (int i = 0; i <= a.Count - 1; i++)
+			for (int i = 0; i <= listeTabellen.Count - 1; i++)
 			{
-				if (((TTabellen)a[i]).name.Equals(tablename)) 
+				if (((TTabellen)listeTabellen[i]).name.Equals(tablename)) 
 				{
-					for (int j = 0; j <= ((TTabellen)(a[i])).felder.Count - 1; j++)
+					for (int j = 0; j <= ((TTabellen)(listeTabellen[i])).felder.Count - 1; j++)
 					{
-						if (feldname.Equals(((TFelder)((TTabellen)(a[i])).felder[j]).db_Fieldname))
-						return (TFelder)(((TTabellen)(a[i])).felder[j]);
+						if (feldname.Equals(((TFelder)((TTabellen)(listeTabellen[i])).felder[j]).db_Fieldname))
+						return (TFelder)(((TTabellen)(listeTabellen[i])).felder[j]);
 					}
 				}
 			}
@@ -413,7 +413,7 @@ namespace BelvaTra
 				}
 				else //Wenn leere Datenzeilen vorhanden sind, trotzdem leere Spalten merken 
 				{
-					TTabellen tt = get_TTabelle(a, tablename);
+					TTabellen tt = get_TTabelle(listeTabellen, tablename);
 					if (tt.felder != null)
 					{
 						for (int i = 0; i <= tt.felder.Count - 1; i++)
@@ -425,7 +425,7 @@ namespace BelvaTra
 			}
 			else //keine Daten vorhanden
 			{
-				TTabellen tt = get_TTabelle(a, tablename);
+				TTabellen tt = get_TTabelle(listeTabellen, tablename);
 				if (tt.felder != null)
 				{
 					for (int i = 0; i <= tt.felder.Count - 1; i++)
