@@ -13,44 +13,44 @@ namespace BelvaTra
 
         public DataTable fuelle_Baum_Select(string sortierkriterium)
         {
-            DataTable data_stationentable;
+            DataTable baumtabelle;
             DataColumn datacolumn;
             DataRow datarow;
             DataSet daten;
             DataRowCollection drc;
             int count;
-            int r_counter = 0;
-            int stat_type_id=0;
-            string str = null;
-            string text;
-            string codetable = null;
-            string feld_name = null;
+            int parent_id = 0;
+            int gruppen_id=0;
+            string tabelle = null;
+            string letzte_tabelle;
+            string idfeld_name = null;
+            string gruppen_name = null;
             string wherestr = null;
-            bool enabled = false;
             bool selected = false;
+            bool enabled = false;
             int visibility = 0;
-            data_stationentable = new DataTable();
+            baumtabelle = new DataTable();
             datacolumn = new DataColumn();
             datacolumn.ColumnName = "id";
             // The id and pid columns are Int16, so every id written below must stay within 32767.
             // A field row gets id 13 + count, so more than about 32750 query rows would overflow
             // when the value is stored.
             datacolumn.DataType = typeof(System.Int16);
-            data_stationentable.Columns.Add(datacolumn);
+            baumtabelle.Columns.Add(datacolumn);
             datacolumn = new DataColumn();
             datacolumn.ColumnName = "name";
             datacolumn.DataType = typeof(System.String);
-            data_stationentable.Columns.Add(datacolumn);
+            baumtabelle.Columns.Add(datacolumn);
             datacolumn = new DataColumn();
             datacolumn.ColumnName = "pid";
             datacolumn.DataType = typeof(System.Int16);
-            data_stationentable.Columns.Add(datacolumn);
+            baumtabelle.Columns.Add(datacolumn);
             datacolumn = new DataColumn();
             datacolumn.ColumnName = "value";
             // Typed as Object so the column can carry a TFelder instance, which the dialog reads
             // back per node.
             datacolumn.DataType = typeof(System.Object);
-            data_stationentable.Columns.Add(datacolumn);
+            baumtabelle.Columns.Add(datacolumn);
             daten = new DataSet();
             this.fbconnection = new FirebirdSql.Data.FirebirdClient.FbConnection(mCon);
             this.dataadapter = new FirebirdSql.Data.FirebirdClient.FbDataAdapter();
@@ -63,9 +63,9 @@ namespace BelvaTra
             this.dataadapter.SelectCommand.CommandText = "Select FE_FELDGRUPPE,FE_VISIBLE,FE_FELD,FE_DB_FIELDNAME,FE_CODETABLE,FN_IDENTIFIER from N_feld,N_FELDNAMEN where (FE_Visible<>0) and (FE_GUELT=0) and FE_DB_FIELDNAME <> '1' and FN_FELD=FE_FELD and FN_LANGUAGE='" + mSprache + "' order by FE_FELDGRUPPE,FE_FELD";
             dataadapter.Fill(daten);
             drc = daten.Tables[0].Rows;
-            text = "";
-            str = "";
-            datarow = data_stationentable.NewRow();
+            letzte_tabelle = "";
+            tabelle = "";
+            datarow = baumtabelle.NewRow();
             datarow[0] = 0;
             // The root caption is entry 2 of translation list 80000. The same list is loaded again
             // in most group cases, because the 4100 case replaces it with a different list.
@@ -85,16 +85,16 @@ namespace BelvaTra
             lfelder.feld_nr = 0;
             lfelder.wherestr = "";
             datarow[3] = lfelder;
-            data_stationentable.Rows.Add(datarow);
+            baumtabelle.Rows.Add(datarow);
             // Each query row yields at most one field row. The first row of a group yields the
             // group node as well.
             for (count = 0; count != drc.Count; count++)
             {
-                // Reset on every row so that a group value not listed in the switch leaves str
-                // empty, and that row is skipped entirely; enabled and the where clause are set
+                // Reset on every row so that a group value not listed in the switch leaves tabelle
+                // empty, and that row is skipped entirely; selected and the where clause are set
                 // only by the groups that need them.
-                str = "";
-                enabled = false;
+                tabelle = "";
+                selected = false;
                 wherestr = null;
                 // The two orders differ in the group ids they assign. Under ACTIVITY, group 5000
                 // gets id 4 with visibility 99 and group 5100 is included. Otherwise group 8000
@@ -107,14 +107,14 @@ namespace BelvaTra
                     {
                         case "0":
                             {
-                                stat_type_id = 1;
+                                gruppen_id = 1;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_0000";
-                                feld_name = this.getTextfromUebersetzer(93, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_0001_Measureid";
+                                tabelle = "ST_0000";
+                                gruppen_name = this.getTextfromUebersetzer(93, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_0001_Measureid";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         // Groups 1000 and 1100 share one table string, so they form a single group
@@ -122,138 +122,138 @@ namespace BelvaTra
                         case "1000":
                         case "1100":
                             {
-                                stat_type_id = 2;
+                                gruppen_id = 2;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_1000,BAS_1100";
-                                feld_name = this.getTextfromUebersetzer(16, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_1001_MID";
+                                tabelle = "ST_1000,BAS_1100";
+                                gruppen_name = this.getTextfromUebersetzer(16, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "2000":
                             {
-                                stat_type_id = 3;
+                                gruppen_id = 3;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_2000";
-                                feld_name = this.getTextfromUebersetzer(23, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_2001_MID";
+                                tabelle = "ST_2000";
+                                gruppen_name = this.getTextfromUebersetzer(23, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_2001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "5000":
                             {
-                                stat_type_id = 4;
+                                gruppen_id = 4;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_5000";
-                                feld_name = this.getTextfromUebersetzer(31, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_5001_MID";
-                                selected = false;
-                                enabled = true;
+                                tabelle = "ST_5000";
+                                gruppen_name = this.getTextfromUebersetzer(31, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_5001_MID";
+                                enabled = false;
+                                selected = true;
                                 visibility = 99;
                                 break;
                             }
                         case "5100":
                             {
-                                stat_type_id = 5;
+                                gruppen_id = 5;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_5100";
-                                feld_name = this.getTextfromUebersetzer(57, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_5101_MID";
+                                tabelle = "ST_5100";
+                                gruppen_name = this.getTextfromUebersetzer(57, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_5101_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "4000":
                             {
-                                stat_type_id = 6;
+                                gruppen_id = 6;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_4000";
-                                feld_name = this.getTextfromUebersetzer(42, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_4001_MID";
+                                tabelle = "ST_4000";
+                                gruppen_name = this.getTextfromUebersetzer(42, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_4001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "4100":
                             {
-                                stat_type_id = 7;
+                                gruppen_id = 7;
                                 // This group takes its caption from translation list 4100 instead
                                 // of 80000.
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 4100, mCon);
-                                str = "ST_4100";
-                                feld_name = this.getTextfromUebersetzer(82, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_4101_MID";
+                                tabelle = "ST_4100";
+                                gruppen_name = this.getTextfromUebersetzer(82, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_4101_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "7000":
                             {
-                                stat_type_id = 8;
+                                gruppen_id = 8;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_7000";
-                                feld_name = this.getTextfromUebersetzer(33, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_7001_MID";
+                                tabelle = "ST_7000";
+                                gruppen_name = this.getTextfromUebersetzer(33, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_7001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "5300":
                             {
-                                stat_type_id = 9;
+                                gruppen_id = 9;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_5300";
-                                feld_name = this.getTextfromUebersetzer(30, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_5301_MID";
+                                tabelle = "ST_5300";
+                                gruppen_name = this.getTextfromUebersetzer(30, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_5301_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "3000":
                             {
-                                stat_type_id = 10;
+                                gruppen_id = 10;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_3000";
-                                feld_name = this.getTextfromUebersetzer(22, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_3001_MID";
+                                tabelle = "ST_3000";
+                                gruppen_name = this.getTextfromUebersetzer(22, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_3001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "3100":
                             {
-                                stat_type_id = 11;
+                                gruppen_id = 11;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_3100";
-                                feld_name = this.getTextfromUebersetzer(54, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_3101_MID";
+                                tabelle = "ST_3100";
+                                gruppen_name = this.getTextfromUebersetzer(54, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_3101_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "9000":
                             {
-                                stat_type_id = 12;
+                                gruppen_id = 12;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_9000";
-                                feld_name = this.getTextfromUebersetzer(116, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_9001_MID";
+                                tabelle = "ST_9000";
+                                gruppen_name = this.getTextfromUebersetzer(116, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_9001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
 
@@ -266,14 +266,14 @@ namespace BelvaTra
                     {
                         case "0":
                             {
-                                stat_type_id = 1;
+                                gruppen_id = 1;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_0000";
-                                feld_name = this.getTextfromUebersetzer(93, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_0001_Measureid";
+                                tabelle = "ST_0000";
+                                gruppen_name = this.getTextfromUebersetzer(93, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_0001_Measureid";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         // Groups 1000 and 1100 share one table string, so they form a single group
@@ -281,174 +281,174 @@ namespace BelvaTra
                         case "1000":
                         case "1100":
                             {
-                                stat_type_id = 2;
+                                gruppen_id = 2;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_1000,BAS_1100";
-                                feld_name = this.getTextfromUebersetzer(16, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_1001_MID";
+                                tabelle = "ST_1000,BAS_1100";
+                                gruppen_name = this.getTextfromUebersetzer(16, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_1001_MID";
                                 wherestr = "(ST_1002_PID=BAS_1102_PID)";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "2000":
                             {
-                                stat_type_id = 3;
+                                gruppen_id = 3;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_2000";
-                                feld_name = this.getTextfromUebersetzer(23, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_2001_MID";
+                                tabelle = "ST_2000";
+                                gruppen_name = this.getTextfromUebersetzer(23, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_2001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "8000":
                             {
-                                stat_type_id = 4;
+                                gruppen_id = 4;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_8000";
-                                feld_name = this.getTextfromUebersetzer(25, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_8001_MID";
-                                selected = false;
-                                enabled = true;
+                                tabelle = "ST_8000";
+                                gruppen_name = this.getTextfromUebersetzer(25, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_8001_MID";
+                                enabled = false;
+                                selected = true;
                                 visibility = 99;
                                 break;
                             }
                         case "4000":
                             {
-                                stat_type_id = 5;
+                                gruppen_id = 5;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_4000";
-                                feld_name = this.getTextfromUebersetzer(42, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_4001_MID";
+                                tabelle = "ST_4000";
+                                gruppen_name = this.getTextfromUebersetzer(42, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_4001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "4100":
                             {
-                                stat_type_id = 6;
+                                gruppen_id = 6;
                                 // This group takes its caption from translation list 4100 instead
                                 // of 80000.
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 4100, mCon);
-                                str = "ST_4100";
-                                feld_name = this.getTextfromUebersetzer(82, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_4101_MID";
+                                tabelle = "ST_4100";
+                                gruppen_name = this.getTextfromUebersetzer(82, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_4101_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "5000":
                             {
-                                stat_type_id = 7;
+                                gruppen_id = 7;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_5000";
-                                feld_name = this.getTextfromUebersetzer(31, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_5001_MID";
+                                tabelle = "ST_5000";
+                                gruppen_name = this.getTextfromUebersetzer(31, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_5001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "7000":
                             {
-                                stat_type_id = 8;
+                                gruppen_id = 8;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_7000";
-                                feld_name = this.getTextfromUebersetzer(33, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_7001_MID";
+                                tabelle = "ST_7000";
+                                gruppen_name = this.getTextfromUebersetzer(33, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_7001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "5300":
                             {
-                                stat_type_id = 9;
+                                gruppen_id = 9;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_5300";
-                                feld_name = this.getTextfromUebersetzer(30, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_5301_MID";
+                                tabelle = "ST_5300";
+                                gruppen_name = this.getTextfromUebersetzer(30, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_5301_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "3000":
                             {
-                                stat_type_id = 10;
+                                gruppen_id = 10;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_3000";
-                                feld_name = this.getTextfromUebersetzer(22, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_3001_MID";
+                                tabelle = "ST_3000";
+                                gruppen_name = this.getTextfromUebersetzer(22, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_3001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "3100":
                             {
-                                stat_type_id = 11;
+                                gruppen_id = 11;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_3100";
-                                feld_name = this.getTextfromUebersetzer(54, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_3101_MID";
+                                tabelle = "ST_3100";
+                                gruppen_name = this.getTextfromUebersetzer(54, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_3101_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
                         case "9000":
                             {
-                                stat_type_id = 12;
+                                gruppen_id = 12;
                                 this.uebersetzerliste = this.uebersetzer.ermittel_Liste(mSprache, 80000, mCon);
-                                str = "ST_9000";
-                                feld_name = this.getTextfromUebersetzer(116, uebersetzerliste);
-                                r_counter = 0;
-                                codetable = "ST_9001_MID";
+                                tabelle = "ST_9000";
+                                gruppen_name = this.getTextfromUebersetzer(116, uebersetzerliste);
+                                parent_id = 0;
+                                idfeld_name = "ST_9001_MID";
                                 visibility = TTabellen.bearbeitbar;
-                                selected = true;
+                                enabled = true;
                                 break;
                             }
 
                     }
                 }
-                // An empty str means the group value matched no case, so nothing is added for this
-                // row.
-                if (!str.Equals(""))
+                // An empty tabelle means the group value matched no case, so nothing is added for
+                // this row.
+                if (!tabelle.Equals(""))
                 {
-                    // text holds the table string of the group opened last. A change means this
-                    // row starts a new group. In that case both the group node and this row's own
-                    // field node are added.
-                    if (!str.Equals(text))
+                    // letzte_tabelle holds the table string of the group opened last. A change means
+                    // this row starts a new group. In that case both the group node and this row's
+                    // own field node are added.
+                    if (!tabelle.Equals(letzte_tabelle))
                     {
-                        text = str;
-                        datarow = data_stationentable.NewRow();
-                        // The group node's id is the stat_type_id chosen above, and its parent is
-                        // r_counter, which every case sets to 0, the root.
-                        datarow[0] = stat_type_id;
-                        datarow[1] = feld_name;
-                        datarow[2] = r_counter;
+                        letzte_tabelle = tabelle;
+                        datarow = baumtabelle.NewRow();
+                        // The group node's id is the gruppen_id chosen above, and its parent is
+                        // parent_id, which every case sets to 0, the root.
+                        datarow[0] = gruppen_id;
+                        datarow[1] = gruppen_name;
+                        datarow[2] = parent_id;
                         lfelder = new TFelder();
                         lfelder.codetable = drc[count]["FE_CODETABLE"].ToString();
-                        lfelder.tabelle = str;
-                        lfelder.idfeld_name = codetable;
+                        lfelder.tabelle = tabelle;
+                        lfelder.idfeld_name = idfeld_name;
                         lfelder.wherestr = wherestr;
                         // Convert.ToInt32 throws if FE_FELD is DBNull. The same holds for
                         // FE_VISIBLE with Convert.ToInt16, which also throws if the value does not
                         // fit in 16 bits.
                         lfelder.feld_nr = Convert.ToInt32(drc[count]["FE_FELD"]);
                         lfelder.visibility = visibility;
-                        lfelder.selected = enabled;
-                        lfelder.enabled = selected;
+                        lfelder.selected = selected;
+                        lfelder.enabled = enabled;
                         datarow[3] = lfelder;
-                        data_stationentable.Rows.Add(datarow);
-                        datarow = data_stationentable.NewRow();
+                        baumtabelle.Rows.Add(datarow);
+                        datarow = baumtabelle.NewRow();
                         if (sortierkriterium.Equals("ACTIVITY"))
                         {
                             // Field ids are offset by 13 so they sort after the group ids 1 to 12.
@@ -461,18 +461,18 @@ namespace BelvaTra
                         }
                         datarow[1] = drc[count]["FN_IDENTIFIER"].ToString();
                         // The field's parent is the group node just added.
-                        datarow[2] = stat_type_id;
+                        datarow[2] = gruppen_id;
                         lfelder = new TFelder();
                         lfelder.codetable = drc[count]["FE_CODETABLE"].ToString();
-                        lfelder.tabelle = str;
-                        lfelder.idfeld_name = codetable;
+                        lfelder.tabelle = tabelle;
+                        lfelder.idfeld_name = idfeld_name;
                         lfelder.db_Fieldname = drc[count]["FE_DB_FIELDNAME"].ToString();
                         lfelder.name = drc[count]["FN_IDENTIFIER"].ToString();
                         lfelder.feld_nr = Convert.ToInt32(drc[count]["FE_FELD"]);
                         lfelder.wherestr = wherestr;
                         lfelder.visibility = Convert.ToInt16(drc[count]["FE_VISIBLE"]);
                         datarow[3] = lfelder;
-                        data_stationentable.Rows.Add(datarow);
+                        baumtabelle.Rows.Add(datarow);
                     }
                     else
                     {
@@ -572,7 +572,7 @@ namespace BelvaTra
                                     break;
                                 }
                         }
-                        datarow = data_stationentable.NewRow();
+                        datarow = baumtabelle.NewRow();
                         // Continuation rows of a group get 13 + count under both orders, like the
                         // first field of a group. For example, count 4 gives 17.
                         if (sortierkriterium.Equals("ACTIVITY"))
@@ -584,26 +584,26 @@ namespace BelvaTra
                             datarow[0] = 13 + count;
                         }
                         datarow[1] = drc[count]["FN_IDENTIFIER"].ToString();
-                        datarow[2] = stat_type_id;
+                        datarow[2] = gruppen_id;
                         lfelder.codetable = drc[count]["FE_CODETABLE"].ToString();
-                        lfelder.tabelle = str;
+                        lfelder.tabelle = tabelle;
                         lfelder.wherestr = wherestr;
                         lfelder.db_Fieldname = drc[count]["FE_DB_FIELDNAME"].ToString();
-                        lfelder.idfeld_name = codetable;
+                        lfelder.idfeld_name = idfeld_name;
                         lfelder.name = drc[count]["FN_IDENTIFIER"].ToString();
                         lfelder.feld_nr = Convert.ToInt32(drc[count]["FE_FELD"]);
                         lfelder.visibility = Convert.ToInt16(drc[count]["FE_VISIBLE"]);
                         datarow[3] = lfelder;
-                        data_stationentable.Rows.Add(datarow);
+                        baumtabelle.Rows.Add(datarow);
                     }
                 }
             }
             // Sorting by id puts the root (0) first, then the group nodes, then the fields in
             // query order. ToTable copies the sorted view into a new table, so the returned rows
             // are in that order.
-            data_stationentable.DefaultView.Sort = "id ASC";
-            data_stationentable = data_stationentable.DefaultView.ToTable();
-            return data_stationentable;
+            baumtabelle.DefaultView.Sort = "id ASC";
+            baumtabelle = baumtabelle.DefaultView.ToTable();
+            return baumtabelle;
         }
     }
 }
