@@ -8,13 +8,13 @@ using Xunit;
 
 namespace BelvaTra.Tests
 {
-    /// <summary>Jobs 11 and 12: the protocol PDF of a series and the rights of a user.</summary>
+    /// <summary>The protocol PDF of a series and the rights of a user.</summary>
     public class AusgabeTests : IDisposable
     {
         public void Dispose()
         {
             TestSeries.Remove(9250);
-            Database.Execute("delete from USERSINROLES where USERNAME='job12'");
+            Database.Execute("delete from USERSINROLES where USERNAME='exportuser'");
             Database.Execute("delete from ROLES where ROLENAME in ('EXPORTER', 'READER')");
         }
 
@@ -84,14 +84,14 @@ namespace BelvaTra.Tests
         [Fact]
         public void RightsAreTheApplicationsOfTheUsersRole()
         {
-            Database.Execute("insert into USERSINROLES values ('job12', 'EXPORTER')");
+            Database.Execute("insert into USERSINROLES values ('exportuser', 'EXPORTER')");
             Database.Execute("insert into ROLES values ('EXPORTER', 'BelvaTra')");
             Database.Execute("insert into ROLES values ('EXPORTER', 'Ausgabe')");
             Database.Execute("insert into ROLES values ('READER', 'Viewer')");
             ISatz_fo satz = new TSatz_fo();
             int open = Database.OpenConnections();
 
-            ArrayList rights = satz.ermittelRechte("job12", Database.Con);
+            ArrayList rights = satz.ermittelRechte("exportuser", Database.Con);
             rights.Sort();
 
             Assert.Equal(new object[] { "Ausgabe", "BelvaTra" }, rights.ToArray());

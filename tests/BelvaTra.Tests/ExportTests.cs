@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BelvaTra.Tests
 {
-    /// <summary>Jobs 7 to 10: generate, save and open the export, and the CSV export.</summary>
+    /// <summary>Generate, save and open the export, and the CSV export.</summary>
     public class ExportTests : IDisposable
     {
         static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;

@@ -9,12 +9,12 @@ namespace BelvaTra.Tests
         public void LoadListsTheSeriesWithCaptionsFromTheDatabase()
         {
             Database.Execute("delete from ST_0000 where ST_0001_MEASUREID=?", 9101);
-            Database.Execute("insert into ST_0000 (ST_0001_MEASUREID, ST_0010_INTERN_CODE, ST_0091_OECD) values (?, ?, ?)", 9101, "JOB1", 2);
+            Database.Execute("insert into ST_0000 (ST_0001_MEASUREID, ST_0010_INTERN_CODE, ST_0091_OECD) values (?, ?, ?)", 9101, "SERIES1", 2);
 
             string shown = FormRunner.Run("MainFormTests.SeriesGrid");
 
             Assert.Contains("Measure ID|Institute|Internal code|Input date|OECD sector", shown);
-            Assert.Contains("9101|JOB1|Construction", shown);
+            Assert.Contains("9101|SERIES1|Construction", shown);
             Assert.Contains("Select the measurement series to export", shown);
             Assert.Contains("Save selection", shown);
             Database.Execute("delete from ST_0000 where ST_0001_MEASUREID=?", 9101);

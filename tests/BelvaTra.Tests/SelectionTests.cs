@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BelvaTra.Tests
 {
-    /// <summary>Jobs 2 to 6: the field tree of the results-selection page and its selection files.</summary>
+    /// <summary>The field tree of the results-selection page and its selection files.</summary>
     public class SelectionTests
     {
         static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
@@ -133,16 +133,16 @@ namespace BelvaTra.Tests
         public void SaveSelectionWritesTheCheckedFieldsAndRecordsTheFileInTheIni()
         {
             Ini("ACTIVITY", "");
-            File.Delete(Path.Combine(Dir, "Selection", "job5.xml"));
+            File.Delete(Path.Combine(Dir, "Selection", "saved.xml"));
             FormRunner.Run("SelectionTests.SaveWithAge");
 
-            string saved = File.ReadAllText(Path.Combine(Dir, "Selection", "job5.xml"));
+            string saved = File.ReadAllText(Path.Combine(Dir, "Selection", "saved.xml"));
             Assert.Contains("<Sortierkriterium>\nWORKER\n</Sortierkriterium>", saved);
             Assert.Contains("<Worker>\n<State>Toggle</State>\n<Worker_ID>\n<State>Not Enabled</State>\nWorker ID\n</Worker_ID>\n<Age>\n<State>Enabled</State>\nAge\n</Age>\n</Worker>", saved);
             Assert.DoesNotContain("<Occupation>", saved);
             string ini = File.ReadAllText(Path.Combine(Dir, "bralerio.ini"));
             Assert.Contains("Sortierkriterium=WORKER", ini);
-            Assert.Contains("XMLExportFile=job5.xml", ini);
+            Assert.Contains("XMLExportFile=saved.xml", ini);
         }
 
         internal static string SaveWithAge(MainForm form)
@@ -151,7 +151,7 @@ namespace BelvaTra.Tests
             FormRunner.Field<RadRadioButton>(form, "RB_Worker_sort").PerformClick();
             RadTreeView tree = Tree(form);
             tree.GetNodeByName("Age", null).Checked = true;
-            FormRunner.Answer("job5.xml");
+            FormRunner.Answer("saved.xml");
             FormRunner.Field<System.Windows.Forms.Button>(form, "B_Save_Checks").PerformClick();
             return "";
         }
@@ -160,8 +160,8 @@ namespace BelvaTra.Tests
         public void OpenSelectionRestoresItsCriterionAndChecks()
         {
             Ini("ACTIVITY", "");
-            Selection("job6.xml", "WORKER", "Worker", "Occupation");
-            string tree = FormRunner.Run("SelectionTests.OpenJob6");
+            Selection("worker.xml", "WORKER", "Worker", "Occupation");
+            string tree = FormRunner.Run("SelectionTests.OpenWorkerSelection");
 
             Assert.StartsWith("On|", tree);
             Assert.Contains("\n    Occupation|On|True\n    Age|Off|True", tree);
@@ -178,7 +178,7 @@ namespace BelvaTra.Tests
             Assert.Contains("\n    Measure ID|On|False\n    Institute ID|Off|True", tree);
         }
 
-        internal static string OpenJob6(MainForm form) { return Open(form, "job6.xml"); }
+        internal static string OpenWorkerSelection(MainForm form) { return Open(form, "worker.xml"); }
 
         internal static string OpenBroken(MainForm form) { return Open(form, "broken.xml", null); }
 
