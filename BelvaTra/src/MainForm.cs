@@ -595,7 +595,7 @@ namespace BelvaTra
             // Only a check change on the node that was last being selected is handled. Nodes that
             // this handler checks itself are not that node, so checking them does not run the
             // handler again.
-            if ((object)e.Node == (object)selectnode)
+            if (e.Node == selectnode)
             {
                 // Only leaf fields count. Checking one forces the first fields of its group on, so
                 // each group keeps the fields it is exported with. The case labels must match the
