@@ -394,9 +394,9 @@ namespace BelvaTra
             //in der 2.Zeile die untergeordneten wenn es welche gibt
 
             string vortext = null;
-            // mailtext collects the column names and vortext collects the values, both separated
+            // kopftext collects the column names and vortext collects the values, both separated
             // by "|". vortext starts as null, and appending to null in C# treats it as "".
-            string mailtext = null;
+            string kopftext = null;
             TFelder feld;
 
             if (ds.Tables[tablename + zaehler] != null)
@@ -407,10 +407,10 @@ namespace BelvaTra
                 {
                     for (int j = 0; j < dataRows.Count; j++)
                     {
-                        // mailtext is reset for each record, so only the names from the last
+                        // kopftext is reset for each record, so only the names from the last
                         // record are kept. These are the same for every record, because every
                         // record has the same columns.
-                        mailtext = "";
+                        kopftext = "";
                         //die dargestellte Spalte im DataSet wird im DataColumnCollection gespeichert
                         DataColumnCollection columns = ds.Tables[tablename + zaehler].Columns;
                         for (int i = 0; i < columns.Count; i++)
@@ -426,9 +426,9 @@ namespace BelvaTra
                                     {
                                         // A field with a unit adds two entries: name/value and
                                         // name_DIM/unit.
-                                        mailtext += feld.name + "|";
+                                        kopftext += feld.name + "|";
                                         vortext += replaceXMLSonderzeichen(dataRows[j][columns[i]].ToString()) + "|";
-                                        mailtext += feld.name + "_DIM" + "|";
+                                        kopftext += feld.name + "_DIM" + "|";
                                         vortext += feld.dim + "|";
 
                                     }
@@ -442,7 +442,7 @@ namespace BelvaTra
                                             case "BASICDATATABLE":
                                                 if (feld.visibility == TTabellen.bearbeitbar)
                                                 {
-                                                    mailtext += feld.name + "|";
+                                                    kopftext += feld.name + "|";
                                                     vortext += replaceXMLSonderzeichen(dataRows[j][columns[i]].ToString()) + "|";
                                                 }
                                                 // A bearbeitbar field writes both the raw code
@@ -450,9 +450,9 @@ namespace BelvaTra
                                                 // name_T). Other fields write only the description,
                                                 // under the plain name.
                                                 if (feld.visibility == TTabellen.bearbeitbar)
-                                                    mailtext += feld.name + "_T" + "|";
+                                                    kopftext += feld.name + "_T" + "|";
                                                 else
-                                                    mailtext += feld.name + "|";
+                                                    kopftext += feld.name + "|";
 
                                                 vortext += replaceXMLSonderzeichen(getBezeichnungfromBasicDatatable(feld.feld_nr, dataRows[j][columns[i]].ToString())) + "|";
                                                 break;
@@ -460,14 +460,14 @@ namespace BelvaTra
                                             case "RMM_CLASS":
                                                 if (feld.visibility == TTabellen.bearbeitbar)
                                                 {
-                                                    mailtext += feld.name + "|";
+                                                    kopftext += feld.name + "|";
                                                     vortext += replaceXMLSonderzeichen(dataRows[j][columns[i]].ToString()) + "|";
                                                 }
 
                                                 if (feld.visibility == TTabellen.bearbeitbar)
-                                                    mailtext += feld.name + "_T" + "|";
+                                                    kopftext += feld.name + "_T" + "|";
                                                 else
-                                                    mailtext += feld.name + "|";
+                                                    kopftext += feld.name + "|";
 
                                                 vortext += replaceXMLSonderzeichen(getStammbezeichnung("RMM_CODE", "RMM_LANG",
                                                 "RMM_TITEL", "RMM_CLASS", dataRows[j][columns[i]].ToString())) + "|";
@@ -477,7 +477,7 @@ namespace BelvaTra
                                     }
                                     else
                                     {
-                                        mailtext += feld.name + "|";
+                                        kopftext += feld.name + "|";
                                         vortext += tausche_LF(dataRows[j][columns[i]].ToString()) + "|";
                                     }
                                 }
@@ -488,10 +488,10 @@ namespace BelvaTra
                         // header line, record 1, record 2.
                         vortext += "&#10;";
                     }
-                    mailtext += "&#10;";
+                    kopftext += "&#10;";
                     // Everything goes into one cell: the header line of names first, then one line
                     // per record.
-                    xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + mailtext + vortext + "</ss:Data></ss:Cell>" + "\n" + "\r";
+                    xml_typ.xml += "<ss:Cell><ss:Data ss:Type=\"String\">" + kopftext + vortext + "</ss:Data></ss:Cell>" + "\n" + "\r";
                 }
                 else //wenn die Tabelle leer zurückkommt muss die cell leer erzeugt werden
                 {
@@ -500,8 +500,8 @@ namespace BelvaTra
             }
             else //wenn die Tabelle leer zurückkommt muss die cell leer erzeugt werden
             {
-                // When the table is missing, one empty cell is written for each entry in a with a
-                // matching name, which is normally exactly one.
+                // When the table is missing, one empty cell is written for each entry in
+                // listeTabellen with a matching name, which is normally exactly one.
                 for (int j = 0; j < listeTabellen.Count; j++)
                 {
                     TTabellen tabelle = (TTabellen)listeTabellen[j];

@@ -222,7 +222,7 @@ namespace BelvaTra
             Stream stream;
             Byte[] info;
             string absatz;
-            UTF8Encoding temp;
+            UTF8Encoding encoding;
             // These code/text pairs are declared outside both loops. The last resolved text
             // carries over across rows and across series, so a lookup runs only when a code
             // differs from the one before.
@@ -289,7 +289,7 @@ namespace BelvaTra
                 if (anzahl > 0)
                 {
                     rows = ds.Tables["ST_11100" + i].Rows;
-                    temp = new UTF8Encoding();
+                    encoding = new UTF8Encoding();
 
                     for (wert = 0; wert <= rows.Count - 1; wert++)
                     {
@@ -369,7 +369,7 @@ namespace BelvaTra
                         // Each row is encoded as UTF-8 and appended to the buffer. It is decoded
                         // again with the same encoding below, so the text reaches xml_typ
                         // unchanged.
-                        info = temp.GetBytes(absatz);
+                        info = encoding.GetBytes(absatz);
                         stream.Write(info, 0, info.Length);
                     }
 
@@ -378,7 +378,7 @@ namespace BelvaTra
                     stream.Seek(0, SeekOrigin.Begin);
                     info = new byte[(int)stream.Length];
                     stream.Read(info, 0, (int)stream.Length);
-                    xml_typ.xml = xml_typ.xml + temp.GetString(info);
+                    xml_typ.xml = xml_typ.xml + encoding.GetString(info);
                 }
             }
 
