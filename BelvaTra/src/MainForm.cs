@@ -312,20 +312,20 @@ namespace BelvaTra
                         nodeCollection2 = rd.Nodes[0].Nodes;
                         // Index 0 is the group that holds the sort criterion read above, so field
                         // groups start at 1.
-                        for (int Ares = 1; Ares < nodeCollection2.Count; Ares++)
+                        for (int gruppe = 1; gruppe < nodeCollection2.Count; gruppe++)
                         {
-                            nodeCollection = nodeCollection2[Ares].Nodes;
-                            for (int AF = 1; AF < nodeCollection.Count; AF++)
+                            nodeCollection = nodeCollection2[gruppe].Nodes;
+                            for (int eintrag = 1; eintrag < nodeCollection.Count; eintrag++)
                             {
 
-                                str = nodeCollection[AF].Nodes[1].Text;
-                                feld = tree_select.Find(this.entferne_Unterstriche(nodeCollection2[Ares].Text));
+                                str = nodeCollection[eintrag].Nodes[1].Text;
+                                feld = tree_select.Find(this.entferne_Unterstriche(nodeCollection2[gruppe].Text));
                                 rd1 = tree_select.GetNodeByName(str, feld);
 
                                 if (rd1 != null)
                                 {
                                     rd1.Checked = true;
-                                    str = nodeCollection[AF].Nodes[0].Nodes[0].Text;
+                                    str = nodeCollection[eintrag].Nodes[0].Nodes[0].Text;
                                     // Anything other than the exact text "Enabled" leaves the
                                     // field checked but disabled.
                                     if (str.Equals("Enabled"))
@@ -687,14 +687,14 @@ namespace BelvaTra
 
         private void radPageView1_SelectedPageChanged(object sender, EventArgs e)
         {
-            RadTreeNode RD, RDZ, rd;
+            RadTreeNode knoten, gruppenknoten, rd;
             int i;
             ArrayList stearr=null;
             CheckedTreeNodeCollection nodes;
             RadTreeNodeCollection nodeCollection,nodeCollection2;
             RadTreeNode datanode, feld;
-            string TreeFeld, Tabellen_Beziehung, ClassID_FF_NAME = null, Where_Str = null;
-            TFelder Stamm,Gd;
+            string TreeFeld, Tabellen_Beziehung, IdFeld_Name = null, Where_Str = null;
+            TFelder knotenfeld,gruppenfeld;
 
             // The series list is rebuilt on every page change from the measure ids (column 0) of
             // the selected grid rows. B_Save_Click names folders after its first and last entries.
@@ -749,17 +749,17 @@ namespace BelvaTra
                                 // Each child of the file's root is a group. Inside a group, the
                                 // first child is skipped. Each later child holds the field name at
                                 // Nodes[1] and its enabled flag at Nodes[0].Nodes[0].
-                                for (int Ares = 0; Ares < nodeCollection2.Count; Ares++)
+                                for (int gruppe = 0; gruppe < nodeCollection2.Count; gruppe++)
                                 {
-                                    nodeCollection = nodeCollection2[Ares].Nodes;
-                                    for (int AF = 1; AF < nodeCollection.Count; AF++)
+                                    nodeCollection = nodeCollection2[gruppe].Nodes;
+                                    for (int eintrag = 1; eintrag < nodeCollection.Count; eintrag++)
                                     {
 
-                                        TreeFeld = nodeCollection[AF].Nodes[1].Text;
+                                        TreeFeld = nodeCollection[eintrag].Nodes[1].Text;
                                         // Group names in the file use underscores where the tree
                                         // uses spaces, e.g. "Sample_link" is found as "Sample
                                         // link".
-                                        feld = tree_select.Find(this.entferne_Unterstriche(nodeCollection2[Ares].Text));
+                                        feld = tree_select.Find(this.entferne_Unterstriche(nodeCollection2[gruppe].Text));
                                         datanode = tree_select.GetNodeByName(TreeFeld, feld);
 
                                         // Fields in the file that the current tree does not have
@@ -767,7 +767,7 @@ namespace BelvaTra
                                         if (datanode != null)
                                         {
                                             datanode.Checked = true;
-                                            TreeFeld = nodeCollection[AF].Nodes[0].Nodes[0].Text;
+                                            TreeFeld = nodeCollection[eintrag].Nodes[0].Nodes[0].Text;
                                             if (TreeFeld.Equals("Enabled"))
                                                 datanode.Enabled = true;
                                             else
@@ -859,20 +859,20 @@ namespace BelvaTra
                         // as the leaf that opened the batch. When the table changes, the previous
                         // batch is flushed. Fields of one table must therefore come one after
                         // another, or the table is sent more than once.
-                        RD = nodes[i];
-                        RDZ = RD.Parent;
+                        knoten = nodes[i];
+                        gruppenknoten = knoten.Parent;
                         // Root nodes have no parent table and are skipped.
-                        if (RDZ != null)
+                        if (gruppenknoten != null)
                         {
                             
-                            Stamm = (TFelder)RD.Value;
+                            knotenfeld = (TFelder)knoten.Value;
                             
-                            Gd = (TFelder)RDZ.Value;
-                            if (Gd.tabelle.Equals(Tabellen_Beziehung))
+                            gruppenfeld = (TFelder)gruppenknoten.Value;
+                            if (gruppenfeld.tabelle.Equals(Tabellen_Beziehung))
                             {
-                                if (RD.GetNodeCount(false) <= 0)
+                                if (knoten.GetNodeCount(false) <= 0)
                                 {
-                                    stearr.Add(Stamm);
+                                    stearr.Add(knotenfeld);
                                 }
                             }
                             else
@@ -880,18 +880,18 @@ namespace BelvaTra
                                 // An empty Tabellen_Beziehung means no batch has been opened yet,
                                 // so there is nothing to flush.
                                 if (Tabellen_Beziehung != "")
-                                    generateFile.setTabelle(Tabellen_Beziehung, stearr, ClassID_FF_NAME, Where_Str);
+                                    generateFile.setTabelle(Tabellen_Beziehung, stearr, IdFeld_Name, Where_Str);
                                 // A group node whose table differs flushes the previous batch
                                 // and closes it, so its fields do not flush it again; only a leaf
                                 // opens a new one.
-                                if (RD.GetNodeCount(false) <= 0)
+                                if (knoten.GetNodeCount(false) <= 0)
                                 {
-                                    Stamm = (TFelder)RD.Value;
-                                    Tabellen_Beziehung = Stamm.tabelle;
-                                    Where_Str = Stamm.wherestr;
-                                    ClassID_FF_NAME = Stamm.idfeld_name;
+                                    knotenfeld = (TFelder)knoten.Value;
+                                    Tabellen_Beziehung = knotenfeld.tabelle;
+                                    Where_Str = knotenfeld.wherestr;
+                                    IdFeld_Name = knotenfeld.idfeld_name;
                                     stearr = new ArrayList();
-                                    stearr.Add(Stamm);
+                                    stearr.Add(knotenfeld);
                                 }
                                 else
                                     Tabellen_Beziehung = "";
@@ -905,7 +905,7 @@ namespace BelvaTra
                         if (Tabellen_Beziehung != "")
                         {
 
-                            generateFile.setTabelle(Tabellen_Beziehung, stearr, ClassID_FF_NAME, Where_Str);
+                            generateFile.setTabelle(Tabellen_Beziehung, stearr, IdFeld_Name, Where_Str);
                         }
                     }
 
